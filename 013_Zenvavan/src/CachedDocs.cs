@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Application = Autodesk.Revit.ApplicationServices.Application;
 using Selection = Autodesk.Revit.UI.Selection.Selection;
 
 namespace Zenvavan

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +57,29 @@ namespace Zenvavan.Service
             // Sorting by Id gives a stable order, so index 0 is always the lowest-numbered
             // connector.
             return list.OrderBy(x => x.Id).ToList();
+        }
+        public static List<Connector> GetConnectors(this Element element)
+        {
+            return Util.GetConnectors(element);
+        }
+        public static Element GetReferenceOfConnector(this Connector connector)
+        {
+            return Util.GetReferenceOfConnector(connector);
+        }
+        public static double MmToFoot(this double mm)
+        {
+            return Util.MmToFoot(mm);
+        }
+        /// <summary>
+        /// The elements the user has selected before the command started.
+        /// </summary>
+        public static List<Element> GetSelection2(this Selection selection, Document doc)
+        {
+            return selection.GetElementIds().Select(doc.GetElement).Where(e => e != null).ToList();
+        }
+        public static Curve GetCurve(this Element element)
+        {
+            return (element.Location as LocationCurve)?.Curve;
         }
         public static bool EqualsTo(this XYZ point, XYZ xyz)
         {

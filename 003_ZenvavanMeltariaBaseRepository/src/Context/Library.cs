@@ -8,8 +8,8 @@ namespace Zenvavan.Meltaria.Base.Repository.Context
     public class Library : DbContext
     {
         /// <summary>
-        /// Resolved once from the executing assembly's folder; the db subfolder must exist for
-        /// SQLite to open the file.
+        /// Resolved once from the executing assembly's folder; the file and its db subfolder are
+        /// created on first use.
         /// </summary>
         public static string path = new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName + @"\db\" + "db_library.db";
         public DbSet<Data.Element> Elements { get; set; }
@@ -35,6 +35,9 @@ namespace Zenvavan.Meltaria.Base.Repository.Context
             FunctionsAssemblyResolver.RedirectAssembly();
 
             SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_e_sqlite3());
+
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            Database.EnsureCreated();
         }
     }
 }

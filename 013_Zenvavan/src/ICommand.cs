@@ -1,0 +1,10 @@
+namespace Zenvavan
+{
+    /// <summary>
+    /// The body of a command: what a ribbon button runs.
+    /// </summary>
+    public interface ICommand
+    {
+        void Execute();
+    }
+}
