@@ -1,5 +1,4 @@
 using Zenvavan.Operation;
-using Zenvavan.Operation.Factory;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Operation;
-using Zenvavan.Operation.Factory;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
 using Zenvavan.Meltaria.Tools.Model;

@@ -1,7 +1,6 @@
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
-using Zenvavan.Operation.Factory;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
 using System;

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;
-using CachedDocs;
+using static Zenvavan.CachedDocs;
 
 namespace Zenvavan.Meltaria.Tools.Cmd
 {

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;
-using CachedDocs;
+using static Zenvavan.CachedDocs;
 
 namespace Zenvavan.Meltaria.Tools.Cmd
 {

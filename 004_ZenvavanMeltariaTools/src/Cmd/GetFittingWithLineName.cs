@@ -5,7 +5,7 @@ using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
-using CachedDocs;
+using static Zenvavan.CachedDocs;
 
 namespace Zenvavan.Meltaria.Tools.Cmd
 {

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Zenvavan.Meltaria.Base.Data;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
-using Zenvavan.Operation.Extenision;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Script;
 

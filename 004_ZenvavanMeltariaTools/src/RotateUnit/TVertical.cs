@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Zenvavan.Meltaria.Base.Repository;
-using Zenvavan.Meltaria.Base.Repository.Food;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
 using Zenvavan.Meltaria.Tools.Cmd;

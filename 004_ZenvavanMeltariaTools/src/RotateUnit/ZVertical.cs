@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Zenvavan.Meltaria.Base.Repository;
-using Zenvavan.Meltaria.Base.Repository.Food;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
 using Zenvavan.Meltaria.Tools.Cmd;

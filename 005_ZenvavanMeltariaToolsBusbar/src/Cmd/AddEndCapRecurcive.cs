@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Tools.Busbar.Model;
 using Zenvavan.Meltaria.Tools.Cmd;

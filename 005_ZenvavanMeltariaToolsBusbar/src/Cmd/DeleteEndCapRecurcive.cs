@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Base.Data;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Tools.Busbar.Cmd;

@@ -1,6 +1,3 @@
-using Zenvavan.Operation.Operate;
-using Zenvavan.Operation.Profile;
-using Zenvavan.Operation.Selection;
 using Zenvavan.Meltaria.Tools;
 using Zenvavan.Mvvm;
 using Zenvavan.Mvvm.MahAppsExt.Users;
@@ -15,7 +12,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using SortOrder = Zenvavan.Mvvm.MahAppsExt.ItemsControls.SortOrder;
 using GalaSoft.MvvmLight.Messaging;
-using Zenvavan.Meltaria.Base.Data.Abstract;
 using Zenvavan.Meltaria.Tools.Rotate.Model.DockModels;
 using GalaSoft.MvvmLight;
 using Zenvavan.Mvvm.UserControls.CommonControl.Operates;

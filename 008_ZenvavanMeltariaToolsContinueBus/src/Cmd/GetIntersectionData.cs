@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 
 using Zenvavan.Meltaria.Tools.ContinueBusbar.Model;
 

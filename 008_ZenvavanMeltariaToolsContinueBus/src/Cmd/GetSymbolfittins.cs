@@ -3,7 +3,7 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 
 using Zenvavan.Meltaria.Tools.Model;
 

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 
 using Zenvavan.Meltaria.Tools.ContinueBusbar.Model;
 

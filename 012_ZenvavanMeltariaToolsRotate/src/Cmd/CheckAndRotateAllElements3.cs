@@ -3,7 +3,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Cmd
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Electrical;
 
-    using Zenvavan.CachedDocs;
+    using static Zenvavan.CachedDocs;
     using Zenvavan.Meltaria.Base.Repository;
     using Zenvavan.Meltaria.Tools.Cmd;
     using Zenvavan.Meltaria.Tools.Model;

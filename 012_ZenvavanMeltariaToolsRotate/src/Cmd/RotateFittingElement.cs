@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Tools.RotateUnit;
 using Zenvavan.Operation;

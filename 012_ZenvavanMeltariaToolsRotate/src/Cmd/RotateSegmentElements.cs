@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Zenvavan.CachedDocs;
+using static Zenvavan.CachedDocs;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Tools.Cmd;
 using Zenvavan.Operation;

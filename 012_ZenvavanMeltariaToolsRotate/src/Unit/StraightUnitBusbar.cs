@@ -1,7 +1,7 @@
 namespace Zenvavan.Meltaria.Tools.Rotate.Unit
 {
     using Autodesk.Revit.DB;
-    using Zenvavan.CachedDocs;
+    using static Zenvavan.CachedDocs;
     using Zenvavan.Meltaria.Base.Repository;
     using Zenvavan.Meltaria.Tools.Cmd;
     using Zenvavan.Meltaria.Tools.Model;

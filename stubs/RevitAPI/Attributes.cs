@@ -1,0 +1,41 @@
+// Stand-in for Revit's RevitAPI.dll: the attributes an external command or handler is marked with.
+// Written for this project from its callers; not Autodesk code.
+using System;
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode
+    {
+        Automatic = 0,
+        Manual = 1,
+        ReadOnly = 2,
+    }
+
+    public enum RegenerationOption
+    {
+        Automatic = 0,
+        Manual = 1,
+    }
+
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode)
+        {
+            Mode = mode;
+        }
+
+        public TransactionMode Mode { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option)
+        {
+            Option = option;
+        }
+
+        public RegenerationOption Option { get; }
+    }
+}

@@ -1,0 +1,314 @@
+// Stand-in for Revit's RevitAPI.dll, host side (not Revit API): in-memory family definitions that play the
+// part of .rfa files, and the catalogue Document.LoadFamily reads them from.
+// Written for this project; not Autodesk code.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.StandIn
+{
+    /// <summary>
+    /// Host side: a family "file". Instance parameters are family-wide; each symbol (type) has its own type
+    /// parameters, connector templates, nested sub-components and optional local extents.
+    /// </summary>
+    public class FamilyDefinition
+    {
+        public FamilyDefinition(string name, BuiltInCategory category)
+        {
+            Name = name;
+            Category = category;
+        }
+
+        /// <summary>Family name used by Document.AddFamily; LoadFamily names the family after the file, as Revit does.</summary>
+        public string Name { get; set; }
+
+        public BuiltInCategory Category { get; set; }
+
+        /// <summary>Value of the family's FAMILY_ALWAYS_VERTICAL parameter in a family document.</summary>
+        public bool AlwaysVertical { get; set; }
+
+        public List<ParameterTemplate> InstanceParameters { get; } = new List<ParameterTemplate>();
+
+        public List<FamilySymbolDefinition> Symbols { get; } = new List<FamilySymbolDefinition>();
+
+        public FamilyDefinition AddInstanceParameter(ParameterTemplate parameter)
+        {
+            InstanceParameters.Add(parameter);
+            return this;
+        }
+
+        public FamilySymbolDefinition AddSymbol(string symbolName)
+        {
+            FamilySymbolDefinition symbol = new FamilySymbolDefinition(symbolName);
+            Symbols.Add(symbol);
+            return symbol;
+        }
+
+        public FamilySymbolDefinition GetSymbol(string symbolName)
+        {
+            return Symbols.FirstOrDefault(s => s.Name == symbolName);
+        }
+
+        /// <summary>Deep copy (parameters, symbols and templates; nested family definitions are shared).</summary>
+        public FamilyDefinition Clone()
+        {
+            FamilyDefinition copy = new FamilyDefinition(Name, Category) { AlwaysVertical = AlwaysVertical };
+            copy.InstanceParameters.AddRange(InstanceParameters.Select(p => p.Clone()));
+            copy.Symbols.AddRange(Symbols.Select(s => s.Clone()));
+            return copy;
+        }
+    }
+
+    /// <summary>Host side: one family type.</summary>
+    public class FamilySymbolDefinition
+    {
+        public FamilySymbolDefinition(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public List<ParameterTemplate> TypeParameters { get; } = new List<ParameterTemplate>();
+
+        public List<ConnectorTemplate> Connectors { get; } = new List<ConnectorTemplate>();
+
+        public List<SubComponentTemplate> SubComponents { get; } = new List<SubComponentTemplate>();
+
+        /// <summary>Local box used for BoundingBoxIntersectsFilter; when null the box of the origin and the connector origins is used.</summary>
+        public XYZ ExtentsMin { get; set; }
+
+        public XYZ ExtentsMax { get; set; }
+
+        public FamilySymbolDefinition AddTypeParameter(ParameterTemplate parameter)
+        {
+            TypeParameters.Add(parameter);
+            return this;
+        }
+
+        public FamilySymbolDefinition AddConnector(ConnectorTemplate connector)
+        {
+            Connectors.Add(connector);
+            return this;
+        }
+
+        /// <summary>Shortcut: connector with Id, local origin, local outward direction and description.</summary>
+        public FamilySymbolDefinition AddConnector(int id, XYZ origin, XYZ direction, string description = null, ConnectorType connectorType = ConnectorType.End)
+        {
+            return AddConnector(new ConnectorTemplate(id, origin, direction) { Description = description ?? id.ToString(System.Globalization.CultureInfo.InvariantCulture), ConnectorType = connectorType });
+        }
+
+        public FamilySymbolDefinition AddSubComponent(SubComponentTemplate subComponent)
+        {
+            SubComponents.Add(subComponent);
+            return this;
+        }
+
+        public FamilySymbolDefinition Clone()
+        {
+            FamilySymbolDefinition copy = new FamilySymbolDefinition(Name) { ExtentsMin = ExtentsMin, ExtentsMax = ExtentsMax };
+            copy.TypeParameters.AddRange(TypeParameters.Select(p => p.Clone()));
+            copy.Connectors.AddRange(Connectors);
+            copy.SubComponents.AddRange(SubComponents);
+            return copy;
+        }
+    }
+
+    /// <summary>
+    /// Host side: a parameter of a family (shared by GUID, or built-in), with its storage type, start value
+    /// and optional family formula (what FamilyParameter.Formula shows in a family document).
+    /// </summary>
+    public class ParameterTemplate
+    {
+        private ParameterTemplate(Guid? guid, BuiltInParameter builtInParameter, string name, StorageType storageType, object value)
+        {
+            Guid = guid;
+            BuiltInParameter = builtInParameter;
+            Name = name;
+            StorageType = storageType;
+            Value = value;
+        }
+
+        public Guid? Guid { get; }
+
+        public BuiltInParameter BuiltInParameter { get; }
+
+        public string Name { get; }
+
+        public StorageType StorageType { get; }
+
+        public object Value { get; set; }
+
+        public string Formula { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        public static ParameterTemplate Shared(Guid guid, string name, StorageType storageType, object value = null)
+        {
+            return new ParameterTemplate(guid, BuiltInParameter.INVALID, name, storageType, value);
+        }
+
+        public static ParameterTemplate BuiltIn(BuiltInParameter parameterId, StorageType storageType, object value = null)
+        {
+            return new ParameterTemplate(null, parameterId, parameterId.ToString(), storageType, value);
+        }
+
+        public ParameterTemplate Clone()
+        {
+            return new ParameterTemplate(Guid, BuiltInParameter, Name, StorageType, Value) { Formula = Formula, IsReadOnly = IsReadOnly };
+        }
+
+        internal bool SameKeyAs(ParameterTemplate other)
+        {
+            return Guid.HasValue ? other.Guid == Guid : other.BuiltInParameter == BuiltInParameter;
+        }
+
+        internal Parameter CreateOn(Element element)
+        {
+            Parameter parameter = Guid.HasValue
+                ? Parameter.CreateShared(element, Guid.Value, Name, StorageType, IsReadOnly, ParameterOrigin.Family)
+                : Parameter.CreateBuiltIn(element, BuiltInParameter, StorageType, IsReadOnly, ParameterOrigin.Family);
+            parameter.RawValue = Parameter.Coerce(StorageType, Value);
+            return parameter;
+        }
+    }
+
+    /// <summary>
+    /// Host side: a connector of a family type, in family (local) coordinates. Direction is the outward
+    /// BasisZ; BasisX is optional (a perpendicular is chosen when null).
+    /// </summary>
+    public class ConnectorTemplate
+    {
+        public ConnectorTemplate(int id, XYZ origin, XYZ direction)
+        {
+            Id = id;
+            Origin = origin;
+            Direction = direction.Normalize();
+        }
+
+        public int Id { get; }
+
+        public XYZ Origin { get; }
+
+        public XYZ Direction { get; }
+
+        public XYZ BasisX { get; set; }
+
+        public string Description { get; set; } = string.Empty;
+
+        public ConnectorType ConnectorType { get; set; } = ConnectorType.End;
+
+        public Domain Domain { get; set; } = Domain.DomainCableTrayConduit;
+
+        public bool Utility { get; set; }
+
+        /// <summary>Id of the connector of the same type this one is linked to (MEPConnectorInfo.LinkedConnector).</summary>
+        public int? LinkedConnectorId { get; set; }
+
+        /// <summary>Local frame: origin, BasisX, BasisY = Z x X, BasisZ = Direction.</summary>
+        internal Transform LocalFrame()
+        {
+            XYZ z = Direction;
+            XYZ x = BasisX != null ? (BasisX - z * BasisX.DotProduct(z)).Normalize() : z.AnyPerpendicular();
+            XYZ y = z.CrossProduct(x).Normalize();
+            return new Transform(Origin, x, y, z);
+        }
+    }
+
+    /// <summary>Host side: a shared nested family placed inside a type, at a local transform.</summary>
+    public class SubComponentTemplate
+    {
+        public SubComponentTemplate(FamilyDefinition family, string symbolName, Transform localTransform)
+        {
+            Family = family;
+            SymbolName = symbolName;
+            LocalTransform = localTransform ?? Transform.Identity;
+        }
+
+        public FamilyDefinition Family { get; }
+
+        public string SymbolName { get; }
+
+        public Transform LocalTransform { get; }
+    }
+
+    /// <summary>
+    /// Host side: where Document.LoadFamily finds family definitions. A path registered here resolves directly;
+    /// otherwise an existing file written by the stand-in's Document.SaveAs of a family document (a small
+    /// text file naming a saved definition) resolves to that definition, so SaveAs → copy/zip → LoadFamily works.
+    /// </summary>
+    public class FamilyCatalogue
+    {
+        internal const string FileHeader = "# Revit stand-in family file";
+
+        private readonly Dictionary<string, FamilyDefinition> byPath = new Dictionary<string, FamilyDefinition>();
+        private readonly Dictionary<string, FamilyDefinition> byKey = new Dictionary<string, FamilyDefinition>();
+
+        /// <summary>Makes LoadFamily(path) load this definition; writeFile also creates a stand-in family file there.</summary>
+        public void Register(string path, FamilyDefinition definition, bool writeFile = false)
+        {
+            byPath[Normalize(path)] = definition;
+            if (writeFile)
+            {
+                WriteFile(path, definition);
+            }
+        }
+
+        public bool TryResolve(string path, out FamilyDefinition definition)
+        {
+            definition = null;
+            if (string.IsNullOrEmpty(path))
+            {
+                return false;
+            }
+            if (byPath.TryGetValue(Normalize(path), out definition))
+            {
+                return true;
+            }
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+            string key = ReadKey(path);
+            return key != null && byKey.TryGetValue(key, out definition);
+        }
+
+        /// <summary>Writes the stand-in file for a definition and remembers the definition under its key.</summary>
+        internal void WriteFile(string path, FamilyDefinition definition)
+        {
+            string key = Guid.NewGuid().ToString("N");
+            byKey[key] = definition;
+            byPath[Normalize(path)] = definition;
+            string directory = Path.GetDirectoryName(Path.GetFullPath(path));
+            if (!string.IsNullOrEmpty(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
+            File.WriteAllText(path, FileHeader + "\nkey=" + key + "\nfamily=" + definition.Name + "\n");
+        }
+
+        private static string ReadKey(string path)
+        {
+            try
+            {
+                string[] lines = File.ReadAllLines(path);
+                if (lines.Length < 2 || lines[0] != FileHeader || !lines[1].StartsWith("key=", StringComparison.Ordinal))
+                {
+                    return null;
+                }
+                return lines[1].Substring(4);
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
+        private static string Normalize(string path)
+        {
+            return Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar));
+        }
+    }
+}
