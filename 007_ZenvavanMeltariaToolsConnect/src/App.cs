@@ -122,7 +122,7 @@ namespace Zenvavan.Meltaria.Tools.Connect
 
             // The name is not copied when either type is RRLMN. If the parameter is missing, the
             // value is null, the check fails and the copy goes ahead.
-            if (busType0 == (int)BusbarTypeEnum.RRLMN || busType1 == (int)BusbarTypeEnum.RRLMN) return;
+            if (busType0 == (int)BusbarType.RRLMN || busType1 == (int)BusbarType.RRLMN) return;
 
             // A missing LineName on either element skips the copy without error.
             var name = e0.get_Parameter(M_ParameterSet.LineName.Guid)?.AsString();

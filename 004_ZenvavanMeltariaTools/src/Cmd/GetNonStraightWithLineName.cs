@@ -66,7 +66,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                         // Checked before the visited test below, so the first named,
                         // non-Неразрезной fitting found in depth-first order wins and the whole
                         // walk stops.
-                        if (typeCable != (int) ME_BusbarType.Неразрезной &&
+                        if (typeCable != (int) BusbarType.Straight &&
                             curves.FirstOrDefault(e => e.Id == fire.Id) == null && !string.IsNullOrEmpty(fire.get_Parameter(M_ParameterSet.LineName.Guid).AsString()))
                         {
                             ft = fire;

@@ -46,7 +46,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                         var typeCable = tsc.AsInteger();
                         // The visited test keeps two fittings that connect to each other from
                         // recursing forever.
-                        if (typeCable == (int) ME_BusbarType.Неразрезной &&
+                        if (typeCable == (int) BusbarType.Straight &&
                             curves.FirstOrDefault(e => e.Id == fire.Id) == null)
                         {
                             curves.Add(fire);

@@ -23,5 +23,10 @@ namespace Zenvavan.Meltaria.Tools.Model
         _44 = 44,
         [EnumMember(Value = "4+1")]
         _41 = 41,
+
+        /// <summary>
+        /// The first variant under another name.
+        /// </summary>
+        A = _30,
     }
 }

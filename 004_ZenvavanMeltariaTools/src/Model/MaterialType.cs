@@ -12,5 +12,9 @@ namespace Zenvavan.Meltaria.Tools.Model
         Aluminium = 0,
         [EnumMember(Value = "1")]
         Copper = 1,
+
+        Aluminum = Aluminium,
+        Алюминиевый = Aluminium,
+        Каштановый = Copper,
     }
 }

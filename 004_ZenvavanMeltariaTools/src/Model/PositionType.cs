@@ -20,5 +20,12 @@ namespace Zenvavan.Meltaria.Tools.Model
         InUp = 4,
         [EnumMember(Value = "5")]
         InDown = 5,
+
+        /// <summary>
+        /// On edge and flat (плашмя) are the vertical and horizontal positions.
+        /// </summary>
+        Edge = Vertical,
+        Flat = Horizontal,
+        Плашмя = Horizontal,
     }
 }

@@ -9,6 +9,7 @@ using Zenvavan.Meltaria.Tools.Cmd;
 using Zenvavan.Service;
 using Zenvavan.Meltaria.Base.Data;
 using Element = Autodesk.Revit.DB.Element;
+using Parameter = Autodesk.Revit.DB.Parameter;
 
 namespace Zenvavan.Meltaria.Tools.RotateUnit
 {

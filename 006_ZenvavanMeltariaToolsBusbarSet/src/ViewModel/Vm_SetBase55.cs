@@ -229,7 +229,7 @@ namespace Zenvavan.Meltaria.Tools.BusbarSet.ViewModel
                     }
 
                     FamilyInstance fiRes = null;
-                    pool.RunOperation(new GetNonStraight(docs, fi),
+                    pool.RunOperation(new GetNonStraightWithLineName(docs, fi),
                         out fiRes);
 
                     if (fiRes != null)

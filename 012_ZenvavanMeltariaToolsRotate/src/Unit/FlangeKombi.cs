@@ -30,7 +30,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             //отсоединить и прицепить фланцы соединения
             GetElementIdForFlange(docs, pool, repo, currentBusbar, busbarType.Value);
 
-            FamilyInstance fiNonStraight; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.GetNonStraight(docs, currentBusbar), out fiNonStraight);
+            FamilyInstance fiNonStraight; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.GetNonStraightWithLineName(docs, currentBusbar), out fiNonStraight);
             if (fiNonStraight != null)
             {
                 bool isNormal; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.CheckNORMAL(docs, fiNonStraight, currentBusbar), out isNormal);

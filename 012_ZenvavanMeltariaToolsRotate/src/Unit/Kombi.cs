@@ -26,7 +26,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             // orientation.
             GetElementIdForKombi(docs, pool, repo, currentBusbar);
 
-            FamilyInstance fiNonStraight; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.GetNonStraight(docs, currentBusbar), out fiNonStraight);
+            FamilyInstance fiNonStraight; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.GetNonStraightWithLineName(docs, currentBusbar), out fiNonStraight);
             if (fiNonStraight != null)
             {
                 bool isNormal; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.CheckNORMAL(docs, fiNonStraight, currentBusbar), out isNormal);

@@ -52,7 +52,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             // One RotateFittingElement call is the 90 degree turn; Rotate180 issues it twice.
             pool.RunOperation(new RotateFittingElement(docs, repo, this.currentBusbar));
 
-            _ = pool.RunOperation(new GetNonStraight(docs, this.currentBusbar), out FamilyInstance preview);
+            _ = pool.RunOperation(new GetNonStraightWithLineName(docs, this.currentBusbar), out FamilyInstance preview);
 
             if (preview != null)
             {
@@ -77,7 +77,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             pool.RunOperation(new RotateFittingElement(docs, repo, this.currentBusbar))
                 .RunOperation(new RotateFittingElement(docs, repo, this.currentBusbar));
 
-            _ = pool.RunOperation(new GetNonStraight(docs, this.currentBusbar), out FamilyInstance preview);
+            _ = pool.RunOperation(new GetNonStraightWithLineName(docs, this.currentBusbar), out FamilyInstance preview);
 
             if (preview != null)
             {

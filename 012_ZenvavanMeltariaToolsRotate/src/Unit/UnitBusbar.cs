@@ -131,7 +131,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             }
 
             //проверка NORMAL
-            _ = pool.RunOperation(new GetNonStraight(docs, this.currentBusbar), out FamilyInstance preview);
+            _ = pool.RunOperation(new GetNonStraightWithLineName(docs, this.currentBusbar), out FamilyInstance preview);
 
             if (preview != null)
             {
