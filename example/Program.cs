@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.StandIn;
+using Autodesk.Revit.UI;
+using Zenvavan.Meltaria.Addin;
+
+namespace Meltaria.Example
+{
+    /// <summary>
+    /// Plays Revit's part on the stand-in: start-up, one button click, one idle cycle. A step that
+    /// fails is reported and the host goes on, as Revit does.
+    /// </summary>
+    internal static class Program
+    {
+        private static void Main()
+        {
+            var app = new Application();
+            var uiapp = new UIApplication(app);
+            var ctrl = new UIControlledApplication(uiapp);
+            Step("OnStartup", () => new AddinApp().OnStartup(ctrl));
+            Console.Write(ctrl.DescribeRibbon());
+
+            string dir = Path.Combine(Path.GetTempPath(), "meltaria-example");
+            Directory.CreateDirectory(dir);
+            var family = new FamilyDefinition("Busbar", BuiltInCategory.OST_CableTrayFitting);
+            family.AddSymbol("1000");
+            Document doc = app.CreateFamilyDocument(family, Path.Combine(dir, "Busbar.rfa"));
+            uiapp.ActivateDocument(doc);
+            Console.WriteLine("Opened: " + doc);
+
+            Console.WriteLine("Idle: " + ExternalEvent.PendingCount + " external event(s) queued");
+            uiapp.Idle();
+        }
+
+        private static void Step(string name, Action step)
+        {
+            try
+            {
+                step();
+                Console.WriteLine(name + ": done");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(name + " failed: " + e.GetType().Name + ": " + e.GetBaseException().Message);
+            }
+        }
+    }
+}
