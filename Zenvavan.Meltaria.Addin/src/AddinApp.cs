@@ -20,7 +20,9 @@ namespace Zenvavan.Meltaria.Addin
 
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
-                .Panel("Каталог");
+                .Panel("Каталог")
+                .Panel("Соединить")
+                .CreateButton<Tools.Connect.App>("Соединить элементы", b => b.SetToolTip("Соединить две выбранные секции шинопровода Meltaria"));
 
             return Result.Succeeded;
         }
