@@ -30,6 +30,11 @@ namespace Meltaria.Example
             uiapp.ActivateDocument(doc);
             Console.WriteLine("Opened: " + doc);
 
+            // A click on "Добавить в каталог": Revit creates the button's class and calls its Execute.
+            string message = null;
+            IExternalCommand command = new Zenvavan.Meltaria.Base.Backend.App();
+            Step("Button click", () => command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+
             Console.WriteLine("Idle: " + ExternalEvent.PendingCount + " external event(s) queued");
             uiapp.Idle();
         }

@@ -13,8 +13,8 @@ namespace Zenvavan.Meltaria.Base.Backend {
     /// Command entry point; any exception from cataloguing the open family is caught here and shown
     /// in a message box instead of reaching the host.
     /// </summary>
-    public class App : ICommand {
-        public void Execute() {
+    public class App : AppBase {
+        public override void Execute() {
             
             try {
 

@@ -18,7 +18,7 @@ namespace Zenvavan.Meltaria.Base.Backend {
             // e.g. "C:\\Lib\\Bus.rfa" gives "Bus"; it is the key used to find an existing element.
             string family = doc.PathName.Split('\\').Last().Replace(".rfa", "");
             var el = new Data.Element() {
-                ElementType =  Zenvavan.Meltaria.Base.Data.Model.ElementType.Family,
+                ElementType =  Zenvavan.Meltaria.Base.Data.Model.ElementType.Rfa,
                 Name = family,
                 Description = description,
             };
@@ -122,7 +122,7 @@ namespace Zenvavan.Meltaria.Base.Backend {
             if (e != null) {
                 var param = new Data.Parameter();
                 param.HostedElement = e;
-                param.StorageType = Zenvavan.Meltaria.Base.Data.Model.StorageType.ValueBlob;
+                param.StorageType = Zenvavan.Meltaria.Base.Data.Model.StorageType.Byte;
                 param.Set(value);
                 param.Definition = def;
                 repo.Parameters.Create(param);

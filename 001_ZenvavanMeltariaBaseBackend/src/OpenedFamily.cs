@@ -222,7 +222,7 @@ namespace Zenvavan.Meltaria.Base.Backend {
         private void SetParameters(IRepository repo, Data.Element el, DataObject obj, CachedDocs.Documents Docs) {
             FamilyParameter param = Docs.Doc.FamilyManager.get_Parameter(Zenvavan.Meltaria.Tools.Model.M_ParameterSet.BusbarType.Guid);
             if (param != null) {
-                var def = obj.SetUserDefinition(repo, Data.Model.DefinitionType.OSDocBot);
+                var def = obj.SetUserDefinition(repo, Data.Model.DefinitionType.BusbarType);
                 // Throws when the busbar type formula is empty or not an integer, which aborts the
                 // run before SaveChanges.
                 obj.SetParameter(repo, el, def, Int32.Parse(param.Formula));
@@ -266,7 +266,7 @@ namespace Zenvavan.Meltaria.Base.Backend {
                 // The element's ID is stamped into the family before the copy is saved and zipped.
                 SetGuid(Docs, el.Guid, path);
 
-                var def = obj.SetUserDefinition(repo, Data.Model.DefinitionType.OSDocMid);
+                var def = obj.SetUserDefinition(repo, Data.Model.DefinitionType.BYTE);
                 obj.SetParameter(repo, el, def, CreateZip(path));
                 SetParameters(repo, el, obj, Docs);
                 // Single save point; nothing earlier in this run is persisted if an exception

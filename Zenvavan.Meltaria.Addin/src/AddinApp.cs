@@ -20,7 +20,8 @@ namespace Zenvavan.Meltaria.Addin
 
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
-                .Panel("Каталог");
+                .Panel("Каталог")
+                .CreateButton<Base.Backend.App>("Добавить в каталог", b => b.SetToolTip("Сохранить открытое семейство шинопровода в каталог Meltaria"));
 
             return Result.Succeeded;
         }

@@ -1,11 +1,23 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.StandIn;
+using Autodesk.Revit.UI;
 using Xunit;
+using Zenvavan;
+using Zenvavan.Meltaria.Base.Backend;
 using Zenvavan.Meltaria.Base.Data;
 using Zenvavan.Meltaria.Base.Data.Model;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Base.Repository.Context;
+using Zenvavan.Meltaria.Tools.Model;
+using Definition = Zenvavan.Meltaria.Base.Data.Definition;
+using Element = Zenvavan.Meltaria.Base.Data.Element;
+using Parameter = Zenvavan.Meltaria.Base.Data.Parameter;
+using StorageType = Zenvavan.Meltaria.Base.Data.Model.StorageType;
 
 namespace Meltaria.Tests
 {
@@ -73,6 +85,54 @@ namespace Meltaria.Tests
                 Assert.Equal("second", repo.Elements.Select().Single().Description);
                 Assert.Empty(repo.Parameters.Select());
                 Assert.Single(repo.Definitions.Select(d => d.DefinitionType == DefinitionType.BusbarType));
+            }
+        }
+
+        [Fact]
+        public void CatalogueJobStoresTheZippedCopyAndBusbarTypeAndUpdatesItsEntryOnTheNextRun()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Library.path = Path.Combine(dir, "db", "db_library.db");
+            ExternalEvent.ClearPending();
+            RevitExternalEvent.ExEvent = ExternalEvent.Create(new RevitExternalEvent());
+            var app = new Application();
+            var uiapp = new UIApplication(app);
+            var busbarType = ParameterTemplate.Shared(M_ParameterSet.BusbarType.Guid, "M_BusbarType", Autodesk.Revit.DB.StorageType.Integer);
+            busbarType.Formula = "101";
+            var description = ParameterTemplate.BuiltIn(BuiltInParameter.ALL_MODEL_DESCRIPTION, Autodesk.Revit.DB.StorageType.String);
+            description.Formula = "\"Секция\"";
+            var family = new FamilyDefinition("Busbar", BuiltInCategory.OST_CableTrayFitting);
+            family.AddSymbol("1000").AddTypeParameter(busbarType).AddTypeParameter(description)
+                .AddTypeParameter(ParameterTemplate.Shared(M_ParameterSet.ME_GuidType.Guid, "M_Guid", Autodesk.Revit.DB.StorageType.String, ""));
+            var doc = app.CreateFamilyDocument(family, Path.Combine(dir, "Busbar.rfa"));
+            doc.AddView(ViewType.ThreeD, "Вид 1");
+            uiapp.ActivateDocument(doc);
+
+            new OpenedFamily().AddFamily();
+            uiapp.Idle();
+            doc.RunAsHost(() => doc.FamilyManager.SetFormula(doc.FamilyManager.get_Parameter(M_ParameterSet.BusbarType.Guid), "102"));
+            new OpenedFamily().AddFamily();
+            uiapp.Idle();
+
+            using (var repo = new EFRepository())
+            {
+                var el = Assert.Single(repo.Elements.Select());
+                Assert.Equal("Секция", el.Description);
+                var stored = repo.Parameters.Select(null, p => p.Definition);
+                Assert.Equal(2, stored.Count);
+                Assert.Equal(2, repo.Definitions.Select().Count);
+                Assert.Equal(102, stored.Single(p => p.Definition.DefinitionType == DefinitionType.BusbarType).AsInteger);
+
+                string copy = Path.Combine(dir, "Copy", "Busbar.rfa");
+                var blob = stored.Single(p => p.Definition.DefinitionType == DefinitionType.BYTE);
+                using (var zip = new ZipArchive(new MemoryStream(blob.AsByte)))
+                using (var entry = new MemoryStream())
+                {
+                    Assert.Single(zip.Entries).Open().CopyTo(entry);
+                    Assert.Equal(File.ReadAllBytes(copy), entry.ToArray());
+                }
+                Assert.True(app.FamilyCatalogue.TryResolve(copy, out FamilyDefinition saved));
+                Assert.Equal(el.Guid, saved.Symbols[0].TypeParameters.Single(t => t.Guid == M_ParameterSet.ME_GuidType.Guid).Value);
             }
         }
     }
