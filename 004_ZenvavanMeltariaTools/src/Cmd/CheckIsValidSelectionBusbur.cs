@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Operation;
@@ -28,8 +29,8 @@ namespace Zenvavan.Meltaria.Tools.Cmd
             if (pLineName == null) return Status.Failed("Выделенный элемент не является шинопроводом \"Meltaria\". Используйте приложение \"Meltaria\", что бы построить трассу шинопровода.");
             if (pLineName != null && string.IsNullOrEmpty(pLineName.AsString())) return Status.Failed($"Параметр \"{pLineName.Definition.Name}\" не должен быть пустым или состоять из пробелов.");
             
-            // The document must hold BusbarLine data under its fixed key.
-            var blData = docs.Doc.GetData<BusbarLine>(BusbarLine.Guid);
+            // The document must hold the list of BusbarLine data under its fixed key.
+            var blData = docs.Doc.GetData<List<BusbarLine>>(BusbarLine.Guid);
             if (blData == null) return Status.Failed("В проекте не найдена информация о шинопроводе \"Meltaria\". Используйте приложение \"Meltaria\", что бы построить трассу шинопровода.");
             if (element is FamilyInstance fi)
             {

@@ -335,10 +335,10 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                                 {
                                     int rs = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
                                     switch (rs) {
-                                        case 0:
+                                        case 1:
                                             var ns1 = next.HandOrientation;
                                             return new[]{-ns1 * n1};
-                                        case 1:
+                                        case -1:
                                             var ns2 = next.FacingOrientation;
                                             return new[]{-ns2 * n1};
                                     }
@@ -348,10 +348,10 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                                     int rp = next.get_Parameter(M_ParameterSet.RePhase.Guid).AsInteger() == 1 ? -1 : 1;
                                     int rs = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
                                     switch (rs) {
-                                        case 0:
+                                        case 1:
                                             var ns1 = next.HandOrientation;
                                             return new[]{ns1 * n1 * rp};
-                                        case 1:
+                                        case -1:
                                             var ns2 = next.FacingOrientation;
                                             return new[]{ns2 * n1 * rp};
                                     }
@@ -361,38 +361,38 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                     }
                     return null;
                 case BusbarType.SwitchboardCableSwitch_Up:
-                    // The rotate flag is mapped to -1 or 1 in the same way as for the other
-                    // switchboard types.
-                    int rs1 = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
-                    if (n1==0&&rs1==0) {
+                    // The table takes the raw rotate flag, 0 or 1, and the neutral sign: 1 while the
+                    // neutral is not swapped, -1 once it is.
+                    int rs1 = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger();
+                    if (n1==1&&rs1==0) {
                         var ns1 = next.HandOrientation;
                         return new[]{-ns1};
                     }
-                    if (n1==0&&rs1==1) {
+                    if (n1==1&&rs1==1) {
                         var ns1 = next.FacingOrientation;
                         return new[]{ns1};
                     }
-                    if (n1==1&&rs1==0) {
+                    if (n1==-1&&rs1==0) {
                         var ns1 = next.HandOrientation;
                         return new[]{ns1};
                     }
-                    if (n1==1&&rs1==1) {
+                    if (n1==-1&&rs1==1) {
                         var ns1 = next.FacingOrientation;
                         return new[]{-ns1};
                     }
                     return null;
                 case BusbarType.SwitchboardCableSwitch_Down:
-                    int rs0 = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
+                    int rs0 = next.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger();
 
                     var nsh = next.HandOrientation;
                     var nsf = next.FacingOrientation;
-                    if (n1==0&&rs0==0)
-                        return new[]{-nsh};
-                    if (n1==0&&rs0==1)
-                        return new[]{-nsf};
                     if (n1==1&&rs0==0)
-                        return new[]{nsh};
+                        return new[]{-nsh};
                     if (n1==1&&rs0==1)
+                        return new[]{-nsf};
+                    if (n1==-1&&rs0==0)
+                        return new[]{nsh};
+                    if (n1==-1&&rs0==1)
                         return new[]{nsf};
                     return null;
                 default:
@@ -582,39 +582,39 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                     }
                     return null;
                 case BusbarType.SwitchboardCableSwitch_Up:
-                    int rsf = current.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
-                    if (n1==0&&rsf==0) {
+                    int rsf = current.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger();
+                    if (n0==1&&rsf==0) {
                         var ns1 = current.HandOrientation;
                         return new[]{-ns1};
                     }
-                    if (n1==0&&rsf==1) {
+                    if (n0==1&&rsf==1) {
                         var ns1 = current.FacingOrientation;
                         return new[]{ns1};
                     }
-                    if (n1==1&&rsf==0) {
+                    if (n0==-1&&rsf==0) {
                         var ns1 = current.HandOrientation;
                         return new[]{ns1};
                     }
-                    if (n1==1&&rsf==1) {
+                    if (n0==-1&&rsf==1) {
                         var ns1 = current.FacingOrientation;
                         return new[]{-ns1};
                     }
                     return null;
                 case BusbarType.SwitchboardCableSwitch_Down:
-                    int rsb = current.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger() == 1 ? -1 : 1;
-                    if (n1==0&&rsb==0) {
+                    int rsb = current.get_Parameter(M_ParameterSet.RotateSwitchboard.Guid).AsInteger();
+                    if (n0==1&&rsb==0) {
                         var nsh = current.HandOrientation;
                         return new[]{-nsh};
                     }
-                    if (n1==0&&rsb==1) {
+                    if (n0==1&&rsb==1) {
                         var nsf = current.FacingOrientation;
                         return new[]{-nsf};
                     }
-                    if (n1==1&&rsb==0) {
+                    if (n0==-1&&rsb==0) {
                         var nsh = current.HandOrientation;
                         return new[]{nsh};
                     }
-                    if (n1==1&&rsb==1) {
+                    if (n0==-1&&rsb==1) {
                         var nsf = current.FacingOrientation;
                         return new[]{nsf};
                     }

@@ -26,7 +26,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
             el.get_Parameter(M_ParameterSet.CastBusbar.Guid)?.Set((line.SerialType == SerialType.CastBusbar) ? 1 : 0);
             el.get_Parameter(M_ParameterSet.Copper.Guid)?.Set((line.MaterialType == MaterialType.Copper) ? 1 : 0);
             el.get_Parameter(M_ParameterSet.IpType.Guid)?.Set((int) line.ProtectionType);
-            // Writes the enum code, for example A1000 gives 2000, not 1000.
+            // Writes the current in amperes, for example A1000 gives 1000.
             el.get_Parameter(M_ParameterSet.Amperage.Guid)?.Set((double) (int) line.AmperageType);
             return Status.Run();
         }

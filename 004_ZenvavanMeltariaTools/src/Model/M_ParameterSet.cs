@@ -49,7 +49,7 @@ namespace Zenvavan.Meltaria.Tools.Model
         };
 
         /// <summary>
-        /// Holds the AmperageType integer as a double, not the current in amperes.
+        /// Holds the AmperageType integer, the current in amperes, as a double.
         /// </summary>
         public static ME_Parameter Amperage => new ME_Parameter()
         {

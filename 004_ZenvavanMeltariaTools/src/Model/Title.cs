@@ -14,9 +14,8 @@ namespace Zenvavan.Meltaria.Tools.Model
             {
                 case "en-EN":
                     return English;
-                // Matches only this exact casing; "ru-RU" falls to the default and returns
-                // English.
-                case "ru-Ru":
+                // The code under which Set stores the Russian text.
+                case "ru-RU":
                     return Russian;
                 default:
                     return English;
@@ -36,8 +35,6 @@ namespace Zenvavan.Meltaria.Tools.Model
                     default:
                         English = value;
                         return English;
-                    // Matches only this exact casing; "ru-Ru", which Get accepts, writes English
-                    // instead.
                     case "ru-RU":
                         Russian = value;
                         return Russian;

@@ -12,16 +12,18 @@ namespace Zenvavan.Meltaria.Tools.RotateUnit
     /// </summary>
     public abstract class CounterpartUnitBusbar : UnitBusbar
     {
+        private readonly BusbarType counterpart;
         private readonly bool isVertical;
         private readonly bool invertNeutral;
 
-        protected CounterpartUnitBusbar(FamilyInstance fi, bool isVertical, bool invertNeutral) : base(fi)
+        protected CounterpartUnitBusbar(FamilyInstance fi, BusbarType counterpart, bool isVertical, bool invertNeutral) : base(fi)
         {
+            this.counterpart = counterpart;
             this.isVertical = isVertical;
             this.invertNeutral = invertNeutral;
         }
 
-        protected abstract BusbarType Counterpart { get; }
+        protected virtual BusbarType Counterpart => counterpart;
 
         public override void Order(IRepository repo)
         {
@@ -55,32 +57,28 @@ namespace Zenvavan.Meltaria.Tools.RotateUnit
 
     public class AngleHorisontal : CounterpartUnitBusbar
     {
-        public AngleHorisontal(FamilyInstance fi) : base(fi, false, false) { }
+        public AngleHorisontal(FamilyInstance fi) : base(fi, BusbarType.AngleVertical, false, false) { }
 
         protected override BusbarType Counterpart => currentBusbarType == BusbarType.AngleHorisontalDegree
-            ? BusbarType.AngleVerticalDegree : BusbarType.AngleVertical;
+            ? BusbarType.AngleVerticalDegree : base.Counterpart;
     }
 
     public class AngleVertical : CounterpartUnitBusbar
     {
-        public AngleVertical(FamilyInstance fi) : base(fi, true, true) { }
+        public AngleVertical(FamilyInstance fi) : base(fi, BusbarType.AngleHorisontal, true, true) { }
 
         protected override BusbarType Counterpart => currentBusbarType == BusbarType.AngleVerticalDegree
-            ? BusbarType.AngleHorisontalDegree : BusbarType.AngleHorisontal;
+            ? BusbarType.AngleHorisontalDegree : base.Counterpart;
     }
 
     public class FlangeAngleVertical : CounterpartUnitBusbar
     {
-        public FlangeAngleVertical(FamilyInstance fi) : base(fi, true, true) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeAngleHorisontal;
+        public FlangeAngleVertical(FamilyInstance fi) : base(fi, BusbarType.FlangeAngleHorisontal, true, true) { }
     }
 
     public class FlangeAngleHorisontal : CounterpartUnitBusbar
     {
-        public FlangeAngleHorisontal(FamilyInstance fi) : base(fi, false, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeAngleVertical;
+        public FlangeAngleHorisontal(FamilyInstance fi) : base(fi, BusbarType.FlangeAngleVertical, false, false) { }
     }
 
     /// <summary>
@@ -88,57 +86,41 @@ namespace Zenvavan.Meltaria.Tools.RotateUnit
     /// </summary>
     public class FlangeTVertical : CounterpartUnitBusbar
     {
-        public FlangeTVertical(FamilyInstance fi) : base(fi, true, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeTHorisontal;
+        public FlangeTVertical(FamilyInstance fi) : base(fi, BusbarType.FlangeTHorisontal, true, false) { }
     }
 
     public class FlangeTHorisontalOuter : CounterpartUnitBusbar
     {
-        public FlangeTHorisontalOuter(FamilyInstance fi) : base(fi, false, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeTVertical;
+        public FlangeTHorisontalOuter(FamilyInstance fi) : base(fi, BusbarType.FlangeTVertical, false, false) { }
     }
 
     public class FlangeZVertical : CounterpartUnitBusbar
     {
-        public FlangeZVertical(FamilyInstance fi) : base(fi, true, true) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeZHorisontal;
+        public FlangeZVertical(FamilyInstance fi) : base(fi, BusbarType.FlangeZHorisontal, true, true) { }
     }
 
     public class FlangeZHorisontal : CounterpartUnitBusbar
     {
-        public FlangeZHorisontal(FamilyInstance fi) : base(fi, false, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeZVertical;
+        public FlangeZHorisontal(FamilyInstance fi) : base(fi, BusbarType.FlangeZVertical, false, false) { }
     }
 
     public class FlangeKombiLeftVertical : CounterpartUnitBusbar
     {
-        public FlangeKombiLeftVertical(FamilyInstance fi) : base(fi, true, true) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeKombiLeftHorisontal;
+        public FlangeKombiLeftVertical(FamilyInstance fi) : base(fi, BusbarType.FlangeKombiLeftHorisontal, true, true) { }
     }
 
     public class FlangeKombiLeftHorisontal : CounterpartUnitBusbar
     {
-        public FlangeKombiLeftHorisontal(FamilyInstance fi) : base(fi, false, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeKombiLeftVertical;
+        public FlangeKombiLeftHorisontal(FamilyInstance fi) : base(fi, BusbarType.FlangeKombiLeftVertical, false, false) { }
     }
 
     public class FlangeKombiRightVertical : CounterpartUnitBusbar
     {
-        public FlangeKombiRightVertical(FamilyInstance fi) : base(fi, true, true) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeKombiRightHorisontal;
+        public FlangeKombiRightVertical(FamilyInstance fi) : base(fi, BusbarType.FlangeKombiRightHorisontal, true, true) { }
     }
 
     public class FlangeKombiRightHorisontal : CounterpartUnitBusbar
     {
-        public FlangeKombiRightHorisontal(FamilyInstance fi) : base(fi, false, false) { }
-
-        protected override BusbarType Counterpart => BusbarType.FlangeKombiRightVertical;
+        public FlangeKombiRightHorisontal(FamilyInstance fi) : base(fi, BusbarType.FlangeKombiRightVertical, false, false) { }
     }
 }
