@@ -21,6 +21,7 @@ namespace Zenvavan.Meltaria.Addin
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
                 .Panel("Каталог")
+                .CreateButton<Base.Backend.App>("Добавить в каталог", b => b.SetToolTip("Сохранить открытое семейство шинопровода в каталог Meltaria"))
                 .Panel("Соединить")
                 .CreateButton<Tools.Connect.App>("Соединить элементы", b => b.SetToolTip("Соединить две выбранные секции шинопровода Meltaria"));
 
