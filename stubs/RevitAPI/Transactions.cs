@@ -84,6 +84,11 @@ namespace Autodesk.Revit.DB
             return status;
         }
 
+        public TransactionStatus GetStatus()
+        {
+            return status;
+        }
+
         public void Dispose()
         {
             if (status == TransactionStatus.Started)

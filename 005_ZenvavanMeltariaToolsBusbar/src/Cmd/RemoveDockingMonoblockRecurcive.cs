@@ -54,7 +54,7 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Cmd
             }
         }
         /// <summary>
-        /// The connector description "1", "2" or "3" picks the matching docking parameter. Any
+        /// The connector description, "1" to "4", picks the matching docking parameter. Any
         /// other description changes nothing, but the document is still regenerated.
         /// </summary>
         private void SetVisibleDocking(Connector cn, FamilyInstance curr, int value)
@@ -67,6 +67,9 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Cmd
 
             else if (cn.Description == "3")
                 curr.get_Parameter(M_ParameterSet.DockingMonoblock_3.Guid)?.Set(value);
+
+            else if (cn.Description == "4")
+                curr.get_Parameter(M_ParameterSet.DockingMonoblock_4.Guid)?.Set(value);
             doc.Regenerate();
         }
     }

@@ -64,11 +64,11 @@ namespace Zenvavan.Meltaria.Tools.Busbar.ViewModel
             // Each lookup yields null when the stored value is not in the current list, for
             // example a rating filtered out for this series and material.
             SelectedSerial = SerialList.FirstOrDefault(e => e.Value == value.SerialType);
-            SelectedAmperage = AmperageList.FirstOrDefault(e => e.Value == value.AmperageType);
-            // The setting applies the series first so that the messenger handlers rebuild the
-            // rating and protection lists before those values are matched.
+            // The setting applies the series and the material first so that the messenger handlers
+            // rebuild the rating and protection lists before those values are matched.
             SelectedСonfig = СonfigList.FirstOrDefault(e => e.Value == value.ConfigType);
             SelectedMaterial = MaterialList.FirstOrDefault(e => e.Value == value.MaterialType);
+            SelectedAmperage = AmperageList.FirstOrDefault(e => e.Value == value.AmperageType);
             SelectedProtection = ProtectionList.FirstOrDefault(e => e.Value == value.ProtectionType);
         }
 
@@ -364,8 +364,9 @@ namespace Zenvavan.Meltaria.Tools.Busbar.ViewModel
 
         List<Data<T>> GetDataFromEnum<T>() where T : struct, IConvertible
         {
-            // One Data wrapper per enum member, in the order Enum.GetValues returns them.
-            var values = from T enumValue in Enum.GetValues(typeof(T)).Cast<T>() select new Data<T>(enumValue);
+            // One Data wrapper per enum value, in the order Enum.GetValues returns them; members
+            // that are other names of one value give one entry.
+            var values = from T enumValue in Enum.GetValues(typeof(T)).Cast<T>().Distinct() select new Data<T>(enumValue);
             return values.ToList();            
         }
 
@@ -610,13 +611,13 @@ namespace Zenvavan.Meltaria.Tools.Busbar.ViewModel
                     }
                     catch (Exception ex)
                     {
+                        if (newtr.GetStatus() == TransactionStatus.Started) newtr.RollBack();
                         MessageBox.Show($"{ex.GetBaseException()}{ex.Message}{ex.StackTrace}");
                     }
                     finally
                     {
-                        // The temporary tray is deleted even when tagging fails. If the failure
-                        // happened while the transaction was open, that transaction is never
-                        // closed and this Start throws.
+                        // The temporary tray is deleted even when tagging fails; a failed tagging
+                        // is rolled back first.
                         newtr.Start();
                         docs.Doc.Delete(cable.Id);
                         newtr.Commit();
@@ -667,13 +668,12 @@ namespace Zenvavan.Meltaria.Tools.Busbar.ViewModel
             el.get_Parameter(M_ParameterSet.LineName.Guid).Set(LineName);
             // Written as 1 only for the Type1000 series and 0 otherwise.
             el.get_Parameter(M_ParameterSet.CastBusbar.Guid).Set(SelectedSerial.Value == SerialType.Type1000 ? 1 : 0);
-            // The Copper parameter gets 1 for Алюминиевый and 0 for Каштановый; the value follows
-            // the enum as written.
-            el.get_Parameter(M_ParameterSet.Copper.Guid).Set(SelectedMaterial.Value == MaterialType.Алюминиевый ? 1 : 0);
+            // The Copper parameter gets 1 for copper and 0 for aluminium.
+            el.get_Parameter(M_ParameterSet.Copper.Guid).Set(SelectedMaterial.Value == MaterialType.Copper ? 1 : 0);
             // Protection and rating are stored as their underlying enum integers, so renumbering
             // either enum changes values saved in projects.
             el.get_Parameter(M_ParameterSet.IpType.Guid).Set((int)SelectedProtection.Value);
-            el.get_Parameter(M_ParameterSet.Amperage.Guid).Set((int)SelectedAmperage.Value);
+            el.get_Parameter(M_ParameterSet.Amperage.Guid).Set((double)(int)SelectedAmperage.Value);
         }
 
         void AddData(Documents docs, BusbarLine line)

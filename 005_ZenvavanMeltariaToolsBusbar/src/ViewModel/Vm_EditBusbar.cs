@@ -5,7 +5,6 @@ using System.Windows;
 using Zenvavan.Meltaria.Tools.Busbar.Cmd;
 using Zenvavan.Meltaria.Tools.Busbar.Model;
 using Zenvavan.Meltaria.Tools.Model;
-using Zenvavan.Mvvm.Enum;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Autodesk.Revit.DB;
@@ -54,9 +53,9 @@ namespace Zenvavan.Meltaria.Tools.Busbar.ViewModel
 
                     // Each selection stays null when no list entry matches the stored value, and
                     // OkCommand then reads .Value from these selections.
-                    SelectedAmperage = AmperageList.FirstOrDefault(e => e.Value == busBarLine.AmperageType);
                     SelectedSerial = SerialList.FirstOrDefault(e => e.Value == busBarLine.SerialType);
                     SelectedMaterial = MaterialList.FirstOrDefault(e => e.Value == busBarLine.MaterialType);
+                    SelectedAmperage = AmperageList.FirstOrDefault(e => e.Value == busBarLine.AmperageType);
                     SelectedProtection = ProtectionList.FirstOrDefault(e => e.Value == busBarLine.ProtectionType);
                 });
 
