@@ -25,9 +25,9 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                             trr.Start();
                             Element eleSegment; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.SelectFittingElement(docs, "Выберите элемент шинопровода, что бы изменить положение"), out eleSegment);
                             pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.CheckIsValidSelectionBusbur(docs, eleSegment));
-                            // Selection or validation failure leaves the pool not Done; rolling
+                            // Selection or validation failure leaves the pool not Run; rolling
                             // back keeps the model unchanged.
-                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Done)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                             {
                                 trr.RollBack();
                                 return;

@@ -29,7 +29,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                             pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.CheckIsValidSelectionBusbur(docs, eleSegment));
                             // Any failed pick or check aborts with rollback before anything is
                             // changed.
-                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Done)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                             {
                                 trr.RollBack();
                                 return;

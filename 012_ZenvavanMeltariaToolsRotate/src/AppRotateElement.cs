@@ -28,7 +28,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                             pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.SelectBusbarLineElements(docs, "Выделите элементы шинопровода, что бы изменить положение"), out eleExisting);
                             // A cancelled or failed selection rolls back without checking
                             // anything.
-                            if (pool.GetState() == Zenvavan.Operation.Utility.State.Done)
+                            if (pool.GetState() == Zenvavan.Operation.Utility.State.Run)
                             {
                                 // All items are validated before any is rotated, so a single
                                 // invalid item aborts the whole set.
@@ -38,7 +38,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                                 }
                                 // The pool state reflects every check above, so one failure stops
                                 // the loop below from running.
-                                if (pool.GetState() != Zenvavan.Operation.Utility.State.Done)
+                                if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                                 {
                                     trr.RollBack();
                                     return;

@@ -63,7 +63,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                             var fi = element as FamilyInstance;
                             // Only family instances can be rotated here; failed checks or a cable
                             // segment end with a message and rollback.
-                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Done || fi == null)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run || fi == null)
                             {
                                 System.Windows.MessageBox.Show("Выберите для поворота элемент шинопровода Meltaria типа \"Соединительные детали кабельного лотка\".", "Внимание!");
                                 tr.RollBack();

@@ -21,7 +21,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
                             trr.Start();
                             Element eleSegment; pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.SelectBusbarLineElement(docs, "Выберите элемент шинопровода на прямом сегменте, что бы изменить положение"), out eleSegment);
                             pool.RunOperation(new Zenvavan.Meltaria.Tools.Cmd.CheckIsValidSelectionBusbur(docs, eleSegment));
-                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Done)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                             {
                                 trr.RollBack();
                                 return;

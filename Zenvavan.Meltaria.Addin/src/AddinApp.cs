@@ -20,7 +20,14 @@ namespace Zenvavan.Meltaria.Addin
 
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
-                .Panel("Каталог");
+                .Panel("Каталог")
+                .Panel("Повернуть")
+                .CreateButton<Tools.Rotate.AppRotateAll>("Повернуть шинопровод", b => b.SetToolTip("Повернуть выбранный элемент шинопровода Meltaria и выровнять по нему трассу"))
+                .CreateButton<Tools.Rotate.AppRotateAllAsSelected>("Выровнять по элементу", b => b.SetToolTip("Выровнять трассу шинопровода Meltaria по выбранному элементу, не поворачивая его"))
+                .CreateButton<Tools.Rotate.AppRotateElement>("Повернуть элементы", b => b.SetToolTip("Повернуть каждый выделенный элемент шинопровода Meltaria"))
+                .CreateButton<Tools.Rotate.AppRotateElementAxisX_90>("Повернуть на 90", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 90°"))
+                .CreateButton<Tools.Rotate.AppRotateElementAxisX_180>("Повернуть на 180", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 180°"))
+                .CreateButton<Tools.Rotate.AppRotateSegment>("Повернуть сегмент", b => b.SetToolTip("Повернуть прямой сегмент шинопровода Meltaria"));
 
             return Result.Succeeded;
         }
