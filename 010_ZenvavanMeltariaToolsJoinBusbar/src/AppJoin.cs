@@ -18,9 +18,9 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar
     /// Command that swaps a selected busbar section for a cable tray between its two joints, then
     /// reconnects the neighbours and aligns the tray to them.
     /// </summary>
-    public class AppJoin : ICommand
+    public class AppJoin : AppBase
     {
-        public void Execute()
+        public override void Execute()
         {
             using (var pool = new Operator())
             {
@@ -38,7 +38,7 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar
                             // check must return before the reads below.
                             pool.RunOperation(new SelectFittingElement(docs, "Выберите элемент шинопровода для объединения"), out Element ar)
                                 .RunOperation(new CheckIsValidSelectionBusbur(docs, ar));
-                            if (pool.GetState() != State.Ok)
+                            if (pool.GetState() != State.Run)
                             {
                                 tr.RollBack();
                                 return;

@@ -21,6 +21,8 @@ namespace Zenvavan.Meltaria.Addin
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
                 .Panel("Каталог")
+                .Panel("Объединить")
+                .CreateButton<Tools.JoinBusbar.AppJoin>("Объединить секции", b => b.SetToolTip("Заменить прямые секции шинопровода Meltaria между двумя соединениями одним кабельным лотком"))
                 .Panel("Порядок фаз")
                 .CreateButton<Tools.PhaseOrder.AppOrderElement>("Порядок фазы элементов", b => b.SetToolTip("Сменить порядок нейтрали каждого выделенного элемента шинопровода Meltaria"))
                 .CreateButton<Tools.PhaseOrder.AppOrderPhasesByTZ>("Порядок фазы шинопровода", b => b.SetToolTip("Сменить порядок нейтрали элемента шинопровода Meltaria и повернуть по нему трассу"))
