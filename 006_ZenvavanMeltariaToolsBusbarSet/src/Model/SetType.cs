@@ -12,7 +12,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using SortOrder = Zenvavan.Mvvm.MahAppsExt.ItemsControls.SortOrder;
 using GalaSoft.MvvmLight.Messaging;
-using Zenvavan.Meltaria.Tools.Rotate.Model.DockModels;
 using GalaSoft.MvvmLight;
 using Zenvavan.Mvvm.UserControls.CommonControl.Operates;
 using Zenvavan.Mvvm.String;

@@ -56,7 +56,7 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar.Cmd
                     if (p != null)
                     {
                         BusbarType pValue = (BusbarType)p.AsInteger();
-                        if (pValue != BusbarType.BusBar)
+                        if (pValue != BusbarType.Straight)
                         {
                             // Ends are deduplicated by point within 1e-9 rather than by the XYZ
                             // key, since two connectors at the same spot are separate objects.
@@ -68,7 +68,7 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar.Cmd
                             }) == null)
                                 pairs.Add(cn.Origin, r);
                         }
-                        else if (pValue == BusbarType.BusBar)
+                        else if (pValue == BusbarType.Straight)
                         {
                             // A busbar is recursed into only the first time it is seen, which
                             // stops loops in the connection graph from recursing forever.
@@ -82,9 +82,9 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar.Cmd
                 }
                 else if (ref_element != null)
                 {
-                    // A connected element that is neither a family instance nor a conduit is
+                    // A connected element that is neither a family instance nor a cable tray is
                     // ignored and does not count as an end.
-                    if (ref_element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Conduit)
+                    if (ref_element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CableTray)
                     {
                         if (pairs.Keys.FirstOrDefault(e =>
                          {

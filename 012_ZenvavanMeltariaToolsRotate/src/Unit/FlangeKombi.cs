@@ -81,6 +81,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
 
                                 con1 = item;
                                 con2 = c;
+                                isExit = true;
                                 break;
                             }
                         }
@@ -111,28 +112,28 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
     {
         public FlangeKombiLeftVertical(FamilyInstance fi) : base(fi)
         {
-            busbarType = BusbarType.t875_Left;
+            busbarType = BusbarType.FlangeKombiLeftHorisontal;
         }
     }
     public class FlangeKombiLeftHorisontal : FlangeKombi
     {
         public FlangeKombiLeftHorisontal(FamilyInstance fi) : base(fi)
         {
-            busbarType = BusbarType.t1036_Left;
+            busbarType = BusbarType.FlangeKombiLeftVertical;
         }
     }
     public class FlangeKombiRightVertical : FlangeKombi
     {
         public FlangeKombiRightVertical(FamilyInstance fi) : base(fi)
         {
-            busbarType = BusbarType.t875_Right;
+            busbarType = BusbarType.FlangeKombiRightHorisontal;
         }
     }
     public class FlangeKombiRightHorisontal : FlangeKombi
     {
         public FlangeKombiRightHorisontal(FamilyInstance fi) : base(fi)
         {
-            busbarType = BusbarType.t1036_Right;
+            busbarType = BusbarType.FlangeKombiRightVertical;
         }
     }
 }

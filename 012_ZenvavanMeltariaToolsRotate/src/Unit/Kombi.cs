@@ -77,6 +77,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
 
                                 con1 = item;
                                 con2 = c;
+                                isExit = true;
                                 break;
                             }
                         }

@@ -63,17 +63,17 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             {
                 // Right and left are crossed here, the Right type giving KombiLeft and the Left
                 // type giving KombiRight.
-                case BusbarType.Kombi_Right_300A:
+                case BusbarType.KombiRight:
                     return new KombiLeft(fi) { currentBusbarType = type, amperage = amperage };
-                case BusbarType.Kombi_Left_300A:
+                case BusbarType.KombiLeft:
                     return new KombiRight(fi) { currentBusbarType = type, amperage = amperage };
-                case BusbarType.Фланец_Левый_Вертикальный_300A:
+                case BusbarType.FlangeKombiLeftVertical:
                     return new FlangeKombiLeftVertical(fi) { currentBusbarType = type, amperage = amperage };
-                case BusbarType.Фланец_Левый_Горизонтальный_300A:
+                case BusbarType.FlangeKombiLeftHorisontal:
                     return new FlangeKombiLeftHorisontal(fi) { currentBusbarType = type, amperage = amperage };
-                case BusbarType.Фланец_Правый_Вертикальный_300A:
+                case BusbarType.FlangeKombiRightVertical:
                     return new FlangeKombiRightVertical(fi) { currentBusbarType = type, amperage = amperage };
-                case BusbarType.Фланец_Правый_Горизонтальный_300A:
+                case BusbarType.FlangeKombiRightHorisontal:
                     return new FlangeKombiRightHorisontal(fi) { currentBusbarType = type, amperage = amperage };
                 default:
                     // Codes under 200 whose remainder by 160 is above 9 are handled as straight
@@ -190,9 +190,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
 
             Connector connector = null;
 
-            // A Where result is never null, so this branch is always taken and the else below
-            // never runs.
-            if (this.cns.Where(c => c.GetMEPConnectorInfo().LinkedConnector != null) != null)
+            if (this.cns.Any(c => c.GetMEPConnectorInfo().LinkedConnector != null))
             {
                 foreach (Connector next in this.cns)
                 {
