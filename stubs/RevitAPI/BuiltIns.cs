@@ -1,6 +1,6 @@
 // Stand-in for Revit's RevitAPI.dll: the built-in category, parameter and parameter-group enums the add-in
-// names. The numeric values are the stand-in's own; only Category.Id.IntegerValue == (int)BuiltInCategory
-// is relied on. Written for this project from its callers; not Autodesk code.
+// names. The numeric values are the stand-in's own, except the two categories that the add-in compares
+// with Revit's numbers (010 AppJoin). Written for this project from its callers; not Autodesk code.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -13,9 +13,9 @@ namespace Autodesk.Revit.DB
         OST_Levels = -103,
         OST_Views = -104,
         OST_ElectricalEquipment = -105,
-        OST_CableTray = -106,
+        OST_CableTray = -2008130,
         OST_Conduit = -107,
-        OST_CableTrayFitting = -108,
+        OST_CableTrayFitting = -2008126,
         OST_ConduitFitting = -109,
     }
 
