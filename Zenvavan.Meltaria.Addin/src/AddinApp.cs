@@ -21,6 +21,7 @@ namespace Zenvavan.Meltaria.Addin
             Ribbon.GetApplication(application)
                 .Tab("Meltaria")
                 .Panel("Каталог")
+                .CreateButton<Base.Backend.App>("Добавить в каталог", b => b.SetToolTip("Сохранить открытое семейство шинопровода в каталог Meltaria"))
                 .Panel("Объединить")
                 .CreateButton<Tools.JoinBusbar.AppJoin>("Объединить секции", b => b.SetToolTip("Заменить прямые секции шинопровода Meltaria между двумя соединениями одним кабельным лотком"))
                 .Panel("Порядок фаз")
