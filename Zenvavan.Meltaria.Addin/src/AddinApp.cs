@@ -22,8 +22,27 @@ namespace Zenvavan.Meltaria.Addin
                 .Tab("Meltaria")
                 .Panel("Каталог")
                 .CreateButton<Base.Backend.App>("Добавить в каталог", b => b.SetToolTip("Сохранить открытое семейство шинопровода в каталог Meltaria"))
+                .Panel("Шинопровод")
+                .CreateButton<Tools.Busbar.AppBusbarLine>("Новая линия", b => b.SetToolTip("Построить новую линию шинопровода Meltaria или продолжить существующую"))
+                .CreateButton<Tools.Busbar.AppEditBusbar>("Изменить линию", b => b.SetToolTip("Изменить параметры линии шинопровода Meltaria по выбранному элементу"))
+                .CreateButton<Tools.Busbar.AppAddEndCaps>("Добавить заглушки", b => b.SetToolTip("Закрыть заглушками все свободные концы линии шинопровода Meltaria"))
+                .CreateButton<Tools.Busbar.AppDeleteEndCaps>("Удалить заглушки", b => b.SetToolTip("Удалить все заглушки линии шинопровода Meltaria"))
+                .CreateButton<Tools.Busbar.AppAddDockingBlocks>("Добавить соединительные блоки", b => b.SetToolTip("Показать соединительные блоки на всех стыках линии шинопровода Meltaria"))
+                .CreateButton<Tools.Busbar.AppRemoveDockingBlocks>("Удалить соединительные блоки", b => b.SetToolTip("Скрыть соединительные блоки на всех стыках линии шинопровода Meltaria"))
                 .Panel("Соединить")
-                .CreateButton<Tools.Connect.App>("Соединить элементы", b => b.SetToolTip("Соединить две выбранные секции шинопровода Meltaria"));
+                .CreateButton<Tools.Connect.App>("Соединить элементы", b => b.SetToolTip("Соединить две выбранные секции шинопровода Meltaria"))
+                .Panel("Объединить")
+                .CreateButton<Tools.JoinBusbar.AppJoin>("Объединить секции", b => b.SetToolTip("Заменить прямые секции шинопровода Meltaria между двумя соединениями одним кабельным лотком"))
+                .Panel("Порядок фаз")
+                .CreateButton<Tools.PhaseOrder.AppOrderElement>("Порядок фазы элементов", b => b.SetToolTip("Сменить порядок нейтрали каждого выделенного элемента шинопровода Meltaria"))
+                .CreateButton<Tools.PhaseOrder.AppOrderPhasesByTZ>("Порядок фазы шинопровода", b => b.SetToolTip("Сменить порядок нейтрали элемента шинопровода Meltaria и повернуть по нему трассу"))
+                .Panel("Повернуть")
+                .CreateButton<Tools.Rotate.AppRotateAll>("Повернуть шинопровод", b => b.SetToolTip("Повернуть выбранный элемент шинопровода Meltaria и выровнять по нему трассу"))
+                .CreateButton<Tools.Rotate.AppRotateAllAsSelected>("Выровнять по элементу", b => b.SetToolTip("Выровнять трассу шинопровода Meltaria по выбранному элементу, не поворачивая его"))
+                .CreateButton<Tools.Rotate.AppRotateElement>("Повернуть элементы", b => b.SetToolTip("Повернуть каждый выделенный элемент шинопровода Meltaria"))
+                .CreateButton<Tools.Rotate.AppRotateElementAxisX_90>("Повернуть на 90", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 90°"))
+                .CreateButton<Tools.Rotate.AppRotateElementAxisX_180>("Повернуть на 180", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 180°"))
+                .CreateButton<Tools.Rotate.AppRotateSegment>("Повернуть сегмент", b => b.SetToolTip("Повернуть прямой сегмент шинопровода Meltaria"));
 
             return Result.Succeeded;
         }
