@@ -10,7 +10,6 @@ using Zenvavan.Meltaria.Tools.Cmd;
 using Zenvavan.Meltaria.Tools.ContinueBusbar.Model;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Meltaria.Tools.RotateUnit;
-using Zenvavan.Mvvm;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
@@ -42,7 +41,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
                 {
                     pool.RunOperation(new SelectFittingElement(docs, "Выберите элемент линии шинопровода Meltaria, что бы изменить параметры"), out Element elementInput);
                     pool.RunOperation(new CheckIsValidSelectionBusbur(docs, elementInput));
-                    if (pool.GetState() != State.Success)
+                    if (pool.GetState() != State.Run)
                         return;
 
                     // Trimmed so that a name of only spaces counts as empty and stops the command
@@ -57,7 +56,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
 
                     if (elementInput is FamilyInstance instance)
                     {
-                        var wide = instance.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).AsDouble();
+                        var wide = instance.get_Parameter(M_ParameterSet.Width.Guid).AsDouble();
                         var height = instance.get_Parameter(M_ParameterSet.Height.Guid).AsDouble();
 
                         // The group lets every exit path roll back the guide lines together with
@@ -118,8 +117,9 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
 
 
 
-                                    // PickObject throws when the user cancels; the catch rolls
-                                    // back the group so the guide lines disappear.
+                                    // PickObject throws when the user cancels; the catch returns,
+                                    // and the using blocks roll back the transaction and then the
+                                    // group, so the guide lines disappear.
                                     try
                                     {
                                         Reference objRef = docs.Selection.PickObject(ObjectType.PointOnElement, new PickFilter(docs.Doc, vectorBusbars.Select(c => c.ModelCurve.Id), BuiltInCategory.OST_Lines), "Выделите точку на прямой");
@@ -146,8 +146,6 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
                                     }
                                     catch
                                     {
-                                        transGroup.RollBack();
-
                                         return;
                                     }
 
@@ -156,8 +154,6 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
                                 }
                                 else
                                 {
-                                    transGroup.RollBack();
-
                                     return;
                                 }
 
@@ -248,8 +244,6 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
                                 }
                                 else
                                 {
-                                    transGroup.RollBack();
-
                                     return;
                                 }
 

@@ -52,7 +52,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
 
                             pool.RunOperation(new CheckIsValidSelectionBusbur(docs, selectedElement));
 
-                            if (pool.GetState() != Utility.State.OK)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                                 return;
 
                             // The route name is read from the picked element and is used to look
@@ -84,7 +84,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
 
                             // A failure in any of the chained steps, including finding no fitting
                             // types, is reported as no route elements being found in the project.
-                            if (pool.GetState() != Utility.State.OK)
+                            if (pool.GetState() != Zenvavan.Operation.Utility.State.Run)
                             {
                                 MessageBox.Show(
                                     $"В проекте не обнаружено элементов, что бы продолжить построение трассы шинопровода. Используйте приложение \"Meltaria\", что бы построить трассу шинопровода.",
@@ -241,7 +241,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar
                                  {
                                      fi.get_Parameter(M_ParameterSet.LineName.Guid).Set(selData.NameLine);
                                      fi.get_Parameter(M_ParameterSet.Amperage.Guid).Set((double)(int)selData.SelectionBusbar.AmperageType);
-                                     fi.get_Parameter(M_ParameterSet.IpType.Guid).Set((double)(int)selData.SelectionBusbar.ProtectionType);
+                                     fi.get_Parameter(M_ParameterSet.IpType.Guid).Set((int)selData.SelectionBusbar.ProtectionType);
                                      fi.get_Parameter(M_ParameterSet.CastBusbar.Guid).Set(selData.SelectionBusbar.SerialType == SerialType.Cast ? 1 : 0);
 
                                      fi.get_Parameter(M_ParameterSet.Copper.Guid)

@@ -39,8 +39,8 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
             {
                 SelectionElement = selectionElement
             };
-            // Fittings keep their size in shared parameters; other elements use the built-in cable
-            // tray fitting width and height.
+            // Fittings keep their size in shared parameters; trays use the built-in cable tray width
+            // and height.
             if (selectionElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CableTrayFitting)
             {
                 data.SelHeight = selectionElement.get_Parameter(M_ParameterSet.Height.Guid).AsDouble();
@@ -50,7 +50,7 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
                 // This value is read but not used afterwards; the amperage parameter is zeroed on
                 // the next line.
                 var selectionElementAmperage = selectionElement.get_Parameter(M_ParameterSet.Amperage.Guid).AsDouble();
-                selectionElement.get_Parameter(M_ParameterSet.Amperage.Guid).Set(0);
+                selectionElement.get_Parameter(M_ParameterSet.Amperage.Guid).Set(0d);
             }
             else
             {
@@ -59,8 +59,8 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
                 data.NameLine = data.NameLine ?? selectionElement.get_Parameter(M_ParameterSet.LineName.Guid).AsString();
                 pool.RunOperation(new GetBusBarData(selectionElement.Document, BusbarLine.Guid), out var busbarData);
                 var busbar = busbarData.FirstOrDefault(e => e.LineName == data.NameLine);
-                var width = selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAYFITTING_WIDTH_PARAM).AsDouble();
-                var height = selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAYFITTING_HEIGHT_PARAM).AsDouble();
+                var width = selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).AsDouble();
+                var height = selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).AsDouble();
 
                 data.OldHeight = height;
                 data.OldWidth = width;
@@ -73,8 +73,8 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
                 data.SelWidth = Math.Abs(height - data.SelHeight.Value) < 1e-9 ? width : height;
                 // Both sides are reset to a square of 120 mm for M90 and 125 mm otherwise. This
                 // throws if no busbar matched the line name.
-                selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAYFITTING_WIDTH_PARAM).Set(busbar.SerialType == SerialType.M90 ? Service.Util.MmToFoot(120) : Service.Util.MmToFoot(125));
-                selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAYFITTING_HEIGHT_PARAM).Set(busbar.SerialType == SerialType.M90 ? Service.Util.MmToFoot(120) : Service.Util.MmToFoot(125));
+                selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).Set(busbar.SerialType == SerialType.M90 ? Service.Util.MmToFoot(120) : Service.Util.MmToFoot(125));
+                selectionElement.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).Set(busbar.SerialType == SerialType.M90 ? Service.Util.MmToFoot(120) : Service.Util.MmToFoot(125));
 
             }
             // Reuses the name read in the else branch; fittings read it here for the first time.
