@@ -37,9 +37,9 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
             // Размещаем семейство
             var instance = docs.Doc.Create.NewFamilyInstance(
                 XYZ.Zero, symbol, StructuralType.NonStructural);
-            // The enum value is stored as an integer. This throws if the family has no Amperage
+            // The enum value is stored as a double. This throws if the family has no Amperage
             // shared parameter.
-            instance.get_Parameter(M_ParameterSet.Amperage.Guid).Set((int) amperage);
+            instance.get_Parameter(M_ParameterSet.Amperage.Guid).Set((double)(int) amperage);
             param = instance;
             return Status.Run();
         }

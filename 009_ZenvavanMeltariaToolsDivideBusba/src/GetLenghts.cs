@@ -43,6 +43,8 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
             }
             int n = (int)(allLength / modul);
             double rest = allLength - n * modul;
+            // An exact multiple stays whole modules: 6000 mm gives 3000, 3000.
+            if (rest < 1e-07) { param = Enumerable.Repeat(modul, n).ToList(); return Status.Run(); }
             // A remainder under 500 mm is not left as its own section; one module is split so that
             // the last two are module minus 1000 mm and 1000 mm plus the remainder. E.g. 9200 mm
             // with 3000 mm modules gives 3000, 3000, 2000, 1200.
