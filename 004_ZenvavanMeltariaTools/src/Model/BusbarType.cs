@@ -159,13 +159,13 @@ namespace Zenvavan.Meltaria.Tools.Model
         BlockSectioning55 = 186,
 
         /// <summary>
-        /// The angle (2xx) and tee (3xx) of a line laid flat and on edge, as GetFamilySymbolBusbar
-        /// picks them by position.
+        /// The two bends of a line laid flat and on edge: the line dialog sets the first as the
+        /// tray's horizontal bend and the second as its elbow, and on edge the two angles swap roles.
         /// </summary>
         Type12_Flat_200 = AngleHorisontal,
-        Type12_Flat_300 = THorisontal,
+        Type12_Flat_300 = AngleVertical,
         Type10_Inverted_200 = AngleVertical,
-        Type10_Inverted_300 = TVertical,
+        Type10_Inverted_300 = AngleHorisontal,
         Angle = AngleHorisontal,
         AngleVert = AngleVertical,
         AngleSection55Std = AngleHorisontal,
