@@ -1,21 +1,11 @@
 using Zenvavan.Meltaria.Tools;
-using Zenvavan.Mvvm;
-using Zenvavan.Mvvm.MahAppsExt.Users;
 using Zenvavan.Service;
-using Zenvavan.Mvvm.MahAppsExt;
-using Zenvavan.Mvvm.MahAppsExt.Operates;
-using Zenvavan.Mvvm.MahAppsExt.Extends;
 using System.Windows;
 using System.Windows.Controls;
-using Zenvavan.Mvvm.MahAppsExt.ItemsControls;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using SortOrder = Zenvavan.Mvvm.MahAppsExt.ItemsControls.SortOrder;
 using GalaSoft.MvvmLight.Messaging;
-using Zenvavan.Meltaria.Tools.Rotate.Model.DockModels;
 using GalaSoft.MvvmLight;
-using Zenvavan.Mvvm.UserControls.CommonControl.Operates;
-using Zenvavan.Mvvm.String;
 
 namespace Zenvavan.Meltaria.Tools.BusbarSet.Model
 {

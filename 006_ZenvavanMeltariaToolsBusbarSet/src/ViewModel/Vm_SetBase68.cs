@@ -21,7 +21,7 @@ namespace Zenvavan.Meltaria.Tools.BusbarSet.ViewModel
 
             if (!string.IsNullOrEmpty(busbarLineName))
             {
-                var busbarLine = pool.RunOperation(new GetBusbarLine(doc, busbarLineName));
+                pool.RunOperation(new GetBusbarLine(doc, busbarLineName), out BusbarLine busbarLine);
                 if (busbarLine != null && busbarLine.SerialType == SerialType.Serial55)
                 {
                     // The warning is shown here, so the caller only receives true.
