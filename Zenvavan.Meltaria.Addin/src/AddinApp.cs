@@ -33,7 +33,19 @@ namespace Zenvavan.Meltaria.Addin
                 .CreateButton<Tools.Rotate.AppRotateElement>("Повернуть элементы", b => b.SetToolTip("Повернуть каждый выделенный элемент шинопровода Meltaria"))
                 .CreateButton<Tools.Rotate.AppRotateElementAxisX_90>("Повернуть на 90", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 90°"))
                 .CreateButton<Tools.Rotate.AppRotateElementAxisX_180>("Повернуть на 180", b => b.SetToolTip("Повернуть элемент шинопровода Meltaria вокруг оси на 180°"))
-                .CreateButton<Tools.Rotate.AppRotateSegment>("Повернуть сегмент", b => b.SetToolTip("Повернуть прямой сегмент шинопровода Meltaria"));
+                .CreateButton<Tools.Rotate.AppRotateSegment>("Повернуть сегмент", b => b.SetToolTip("Повернуть прямой сегмент шинопровода Meltaria"))
+                .Panel("Секции")
+                .CreateButton<Tools.BusbarSet.AppSetAngle55>("Угловые секции IP55", b => b.SetToolTip("Добавить угловую секцию шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetPlugIn55>("Секции с отводами IP55", b => b.SetToolTip("Добавить прямую секцию с отводными блоками шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetBox55>("Отводные блоки IP55", b => b.SetToolTip("Добавить отводный блок шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetFlange55>("Фланцевые вводы IP55", b => b.SetToolTip("Добавить фланцевый ввод шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetSpecial55>("Специальные секции IP55", b => b.SetToolTip("Добавить специальную секцию шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetTransformerInput55>("Трансформаторные вводы IP55", b => b.SetToolTip("Добавить ввод трансформаторный шинопровода Meltaria IP55"))
+                .CreateButton<Tools.BusbarSet.AppSetAngle68>("Угловые секции IP68", b => b.SetToolTip("Добавить угловую секцию литого шинопровода Meltaria IP68"))
+                .CreateButton<Tools.BusbarSet.AppSetFlange68>("Фланцевые вводы IP68", b => b.SetToolTip("Добавить фланцевый ввод литого шинопровода Meltaria IP68"))
+                .CreateButton<Tools.BusbarSet.AppSetSpecial68>("Специальные секции IP68", b => b.SetToolTip("Добавить специальную секцию литого шинопровода Meltaria IP68"))
+                .CreateButton<Tools.BusbarSet.AppSetTransformerInput68>("Трансформаторные вводы IP68", b => b.SetToolTip("Добавить ввод трансформаторный литого шинопровода Meltaria IP68"))
+                .CreateButton<Tools.BusbarSet.AppDockingBlockSpec>("Соединительный блок", b => b.SetToolTip("Добавить специальный соединительный блок шинопровода Meltaria"));
 
             return Result.Succeeded;
         }
