@@ -178,7 +178,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -194,7 +194,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -222,7 +222,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -236,7 +236,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -266,7 +266,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -280,7 +280,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -308,7 +308,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -322,7 +322,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -350,7 +350,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -364,7 +364,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -393,7 +393,7 @@ namespace Zenvavan.Service
                 var _back = Doc.ParameterBindings.Insert(definition, instance, builtInParameterGroup);
 
                 //设置应用程序的共享参数为原来的共享参数文件。
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
 
                 return _back;
             }
@@ -408,7 +408,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -462,7 +462,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -508,7 +508,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -553,7 +553,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -599,7 +599,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -646,7 +646,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -693,7 +693,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
 
@@ -741,7 +741,7 @@ namespace Zenvavan.Service
             }
             finally
             {
-                App.SharedParametersFilename = olddefinitionFile.Filename;
+                App.SharedParametersFilename = olddefinitionFile?.Filename ?? "";
             }
         }
     }

@@ -173,9 +173,6 @@ namespace Meltaria.Tests
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             var docs = Open();
-            var userFile = Path.Combine(dir, "user.txt");
-            File.WriteAllText(userFile, "");
-            docs.App.SharedParametersFilename = userFile;
 
             new GetSharedParametersFile(dir).Set(out var path);
             Assert.Equal(State.Run, new SetParameterLineName(docs, path, M_ParameterSet.LineName.Guid).Set().State);
@@ -183,7 +180,7 @@ namespace Meltaria.Tests
             var level = new FilteredElementCollector(docs.Doc).OfClass(typeof(Level)).ToElements()[0].Id;
             var tray = CableTray.Create(docs.Doc, docs.Doc.AddCableTrayType("T").Id, XYZ.Zero, X, level);
             Assert.Equal(M_ParameterSet.LineName.Name, tray.get_Parameter(M_ParameterSet.LineName.Guid)?.Definition.Name);
-            Assert.Equal(userFile, docs.App.SharedParametersFilename);
+            Assert.Equal("", docs.App.SharedParametersFilename);
 
             File.WriteAllText(path, "kept", Encoding.Unicode);
             new GetSharedParametersFile(dir).Set(out var again);
