@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.StandIn;
 using Autodesk.Revit.UI;
 using Xunit;
-using Zenvavan;
 using Zenvavan.Meltaria.Tools.Busbar.Cmd;
 using Zenvavan.Meltaria.Tools.Busbar.Model;
 using Zenvavan.Meltaria.Tools.Model;
@@ -30,13 +29,6 @@ namespace Meltaria.Tests
         public BusbarTests()
         {
             doc = app.CreateProjectDocument();
-        }
-
-        private class HostDocs : CachedDocs.Documents
-        {
-            public HostDocs(UIApplication uiapp) : base(uiapp)
-            {
-            }
         }
 
         /// <summary>
@@ -96,7 +88,7 @@ namespace Meltaria.Tests
             var uiapp = new UIApplication(app);
             uiapp.ActivateDocument(doc);
 
-            Run(new DeleteEndCapRecurcive(new HostDocs(uiapp), first));
+            Run(new DeleteEndCapRecurcive(new Docs(uiapp), first));
 
             Assert.Null(doc.GetElement(capStart.Id));
             Assert.Null(doc.GetElement(capEnd.Id));

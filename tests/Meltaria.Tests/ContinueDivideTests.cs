@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.StandIn;
-using Autodesk.Revit.UI;
 using Xunit;
-using Zenvavan;
 using Zenvavan.Meltaria.Tools.Cmd;
 using Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd;
 using Zenvavan.Meltaria.Tools.ContinueBusbar.Model;
@@ -26,20 +23,6 @@ namespace Meltaria.Tests
     {
         private static readonly XYZ X = XYZ.BasisX, Y = XYZ.BasisY, Z = XYZ.BasisZ;
         private static int families;
-
-        private class Docs : CachedDocs.Documents
-        {
-            public Docs(UIApplication uiapp) : base(uiapp) { }
-        }
-
-        private static Docs Open()
-        {
-            var uiapp = new UIApplication(new Application());
-            var doc = uiapp.Application.CreateProjectDocument();
-            doc.EnforceTransactions = false;
-            uiapp.ActivateDocument(doc);
-            return new Docs(uiapp);
-        }
 
         private static double Mm(double mm) => Util.MmToFoot(mm);
 
@@ -81,7 +64,7 @@ namespace Meltaria.Tests
         [InlineData(7200, new double[] { 3000, 3000, 1200 })]
         public void GetLenghtsCutsTheTrayIntoModulesWithNoPieceUnder500Mm(double length, double[] expected)
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var tray = Tray(docs.Doc, new XYZ(0, 0, 10), new XYZ(0, 0, 10) + Y * Mm(length));
 
             new GetCableConnectors(tray).Set(out var connectors);
@@ -94,7 +77,7 @@ namespace Meltaria.Tests
         [Fact]
         public void DividingATrayPlacesSectionsAlongItJoinedEndToEndAndToItsNeighbours()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var doc = docs.Doc;
             var a = new XYZ(2, 3, 10);
             var b = a + Y * Mm(6000);
@@ -133,7 +116,7 @@ namespace Meltaria.Tests
         [Fact]
         public void GetOffsetReadsATraysBottomAndAFittingsOffset()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var tray = Tray(docs.Doc, new XYZ(0, 0, 10), new XYZ(5, 0, 10));
             tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).Set(2.0);
             var fitting = docs.Doc.PlaceInstance(Section(docs.Doc, 1), new XYZ(0, 0, 7));
@@ -148,7 +131,7 @@ namespace Meltaria.Tests
         [Fact]
         public void GetNewCablesAndFittingsKeepOnlyWhatTheCommandCreated()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var doc = docs.Doc;
             var symbol = Section(doc, 1);
             var oldTray = Tray(doc, XYZ.Zero, X * 5);
@@ -168,7 +151,7 @@ namespace Meltaria.Tests
         [Fact]
         public void SetDataToSelectionCableWritesTheSavedSizeOrRatingBack()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var line = new BusbarLine { LineName = "L1", AmperageType = AmperageType.A1000 };
             var tray = Tray(docs.Doc, XYZ.Zero, X * 5);
             var fitting = docs.Doc.PlaceInstance(Section(docs.Doc, 1), XYZ.Zero);

@@ -1,11 +1,8 @@
 using System.Linq;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.StandIn;
-using Autodesk.Revit.UI;
 using Xunit;
-using Zenvavan;
 using Zenvavan.Meltaria.Tools.JoinBusbar.Cmd;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Meltaria.Tools.PhaseOrder.Cmd;
@@ -22,20 +19,6 @@ namespace Meltaria.Tests
     public class JoinOrderRotateTests
     {
         private static int families;
-
-        private class Docs : CachedDocs.Documents
-        {
-            public Docs(UIApplication uiapp) : base(uiapp) { }
-        }
-
-        private static Docs Open()
-        {
-            var uiapp = new UIApplication(new Application());
-            var doc = uiapp.Application.CreateProjectDocument();
-            doc.EnforceTransactions = false;
-            uiapp.ActivateDocument(doc);
-            return new Docs(uiapp);
-        }
 
         /// <summary>A busbar fitting of the given kind at a point, with one connector at each local end, pointing outwards.</summary>
         private static FamilyInstance Fitting(Document doc, BusbarType type, XYZ at, params XYZ[] ends)
@@ -69,7 +52,7 @@ namespace Meltaria.Tests
         [Fact]
         public void GetPairElementPointFindsTheRunsEndsAmongThemANeighbouringTrayAndDeletesTheRun()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var doc = docs.Doc;
             var ends = new[] { new XYZ(-1, 0, 0), new XYZ(1, 0, 0) };
             var tray = Tray(doc, new XYZ(-5, 0, 0), XYZ.Zero, 125, 300);
@@ -93,7 +76,7 @@ namespace Meltaria.Tests
         [Fact]
         public void OrderStraightBusbarFlipsTheNeutralFlag()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var straight = Fitting(docs.Doc, BusbarType.Straight, XYZ.Zero, new XYZ(-1, 0, 0), new XYZ(1, 0, 0));
             var neutral = straight.get_Parameter(M_ParameterSet.Neutral.Guid);
 
@@ -108,7 +91,7 @@ namespace Meltaria.Tests
         [InlineData(0, 125)]
         public void SizesOfTheRunComeFromTheFittingsSeriesOrFromTheTrayEitherWayTurned(int cast, double widthMm)
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var fitting = Fitting(docs.Doc, BusbarType.AngleHorisontal, XYZ.Zero, new XYZ(-1, 0, 0), new XYZ(0, 1, 0));
             fitting.get_Parameter(M_ParameterSet.CastBusbar.Guid).Set(cast);
             var tray = Tray(docs.Doc, new XYZ(0, 5, 0), new XYZ(0, 9, 0), widthMm, 300);
@@ -126,7 +109,7 @@ namespace Meltaria.Tests
         [Fact]
         public void RotateCableElementSwapsTheTraysWidthAndHeight()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var tray = Tray(docs.Doc, XYZ.Zero, new XYZ(4, 0, 0), 125, 300);
 
             new RotateCableElement(docs, null, tray).Set();
@@ -138,7 +121,7 @@ namespace Meltaria.Tests
         [Fact]
         public void RotateUnitOfAFittingWithNoLinkedConnectorsTurnsAboutItsConnectedEnd()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var angle = Fitting(docs.Doc, BusbarType.AngleHorisontal, XYZ.Zero, new XYZ(-1, 0, 0), new XYZ(0, 1, 0));
             var next = Fitting(docs.Doc, BusbarType.Straight, new XYZ(0, 2, 0), new XYZ(0, -1, 0), new XYZ(0, 1, 0));
             Join(angle, next, new XYZ(0, 1, 0));

@@ -4,13 +4,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.StandIn;
-using Autodesk.Revit.UI;
 using Xunit;
-using Zenvavan;
 using Zenvavan.Meltaria.Base.Data.Model;
 using Zenvavan.Meltaria.Base.Repository;
 using Zenvavan.Meltaria.Base.Repository.Context;
@@ -29,20 +26,6 @@ namespace Meltaria.Tests
         private static readonly XYZ X = XYZ.BasisX, Y = XYZ.BasisY, Z = XYZ.BasisZ;
         private static readonly Transform At0 = HostTransforms.Placement(XYZ.Zero, X, Y);
         private static int families;
-
-        private class Docs : CachedDocs.Documents
-        {
-            public Docs(UIApplication uiapp) : base(uiapp) { }
-        }
-
-        private static Docs Open()
-        {
-            var uiapp = new UIApplication(new Application());
-            var doc = uiapp.Application.CreateProjectDocument();
-            doc.EnforceTransactions = false;
-            uiapp.ActivateDocument(doc);
-            return new Docs(uiapp);
-        }
 
         /// <summary>
         /// A Meltaria fitting (no busbar type parameter when type is null) placed at `at`, with connectors 1, 2, ...
@@ -79,7 +62,7 @@ namespace Meltaria.Tests
         [Fact]
         public void CheckNormalAcceptsOnlyFittingsWhoseSidesLineUp()
         {
-            var doc = Open().Doc;
+            var doc = Docs.Open().Doc;
             // A straight along X ending at (1,0,0), its side along Y.
             var straight = Fitting(doc, BusbarType.Straight, HostTransforms.Placement(XYZ.Zero, X, Y), -X, X);
 
@@ -114,7 +97,7 @@ namespace Meltaria.Tests
         [Fact]
         public void SelectionCheckPassesOnlyANamedBusbarPartOfAStoredLine()
         {
-            var docs = Open();
+            var docs = Docs.Open();
             var doc = docs.Doc;
             State Check(Element e) => new CheckIsValidSelectionBusbur(docs, e).Set().State;
             var part = Fitting(doc, BusbarType.Straight, At0, -X, X);
@@ -134,7 +117,7 @@ namespace Meltaria.Tests
         [Fact]
         public void UnitIsChosenByBusbarTypeAndReportsItsEnds()
         {
-            var doc = Open().Doc;
+            var doc = Docs.Open().Doc;
             UnitBusbar Unit(BusbarType type) => UnitBusbar.Create(Fitting(doc, type, At0, -X, X));
             Assert.IsType<AngleHorisontal>(Unit(BusbarType.AngleHorisontalDegree));
             Assert.IsType<AngleVertical>(Unit(BusbarType.AngleVertical));
@@ -172,7 +155,7 @@ namespace Meltaria.Tests
         public void SharedParametersFileIsWrittenOnceAndBindsTheLineNameToTraysAndFittings()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            var docs = Open();
+            var docs = Docs.Open();
 
             new GetSharedParametersFile(dir).Set(out var path);
             Assert.Equal(State.Run, new SetParameterLineName(docs, path, M_ParameterSet.LineName.Guid).Set().State);
@@ -193,7 +176,7 @@ namespace Meltaria.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Library.path = Path.Combine(dir, "db", "db_library.db");
-            var doc = Open().Doc;
+            var doc = Docs.Open().Doc;
 
             // What the catalogue command stores: the family stamped with the element guid, zipped, and its busbar type.
             var element = new Data.Element { Name = "Angle" + families++ };
@@ -254,7 +237,7 @@ namespace Meltaria.Tests
         [Fact]
         public void BusbarElementsAreWalkedFromTheStartThroughTraysAndFittingsOnly()
         {
-            var doc = Open().Doc;
+            var doc = Docs.Open().Doc;
             var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).ToElements()[0].Id;
             var trayType = doc.AddCableTrayType("T").Id;
             var tray = CableTray.Create(doc, trayType, XYZ.Zero, new XYZ(10, 0, 0), level);
