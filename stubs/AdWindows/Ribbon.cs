@@ -11,26 +11,12 @@ namespace Autodesk.Windows
 
     public class RibbonTab
     {
-        public string Id { get; set; }
-
         public string Title { get; set; }
-
-        public override string ToString()
-        {
-            return Title;
-        }
     }
 
     public class RibbonItem
     {
         public string Id { get; set; }
-
-        public string Text { get; set; }
-
-        public override string ToString()
-        {
-            return GetType().Name + " " + Id;
-        }
     }
 
     public class RibbonButton : RibbonItem

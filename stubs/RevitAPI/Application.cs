@@ -1,6 +1,5 @@
 // Stand-in for Revit's RevitAPI.dll: the application object (shared parameter file, factories) and, on the
 // host side, document creation and the family catalogue. Written for this project from its callers; not Autodesk code.
-using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.StandIn;
@@ -9,8 +8,6 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
-        private readonly List<Document> documents = new List<Document>();
-
         /// <summary>Stand-in host side: a new application session.</summary>
         public Application()
         {
@@ -36,21 +33,16 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in host side: the "files" Document.LoadFamily can load.</summary>
         public FamilyCatalogue FamilyCatalogue { get; } = new FamilyCatalogue();
 
-        /// <summary>Stand-in host side: documents created in this session.</summary>
-        public IReadOnlyList<Document> OpenDocuments => documents;
-
         /// <summary>
         /// Stand-in host side: a new project document with "Level 1" (elevation 0), a plan view "Level 1"
         /// (active) and a 3D view "{3D}".
         /// </summary>
-        public Document CreateProjectDocument(string pathName = null)
+        public Document CreateProjectDocument()
         {
-            string title = string.IsNullOrEmpty(pathName) ? "Project1" : Path.GetFileName(pathName);
-            Document document = new Document(this, pathName, title, false);
+            Document document = new Document(this, null, "Project1", false);
             document.AddLevel("Level 1", 0);
             document.AddView(ViewType.FloorPlan, "Level 1");
             document.AddView(ViewType.ThreeD, "{3D}");
-            documents.Add(document);
             return document;
         }
 
@@ -59,14 +51,12 @@ namespace Autodesk.Revit.ApplicationServices
         /// definition's instance and type parameters (values per type, formulas), OwnerFamily has
         /// FAMILY_ALWAYS_VERTICAL, and there are a plan view "Ref. Level" (active) and a 3D view "{3D}".
         /// </summary>
-        public Document CreateFamilyDocument(FamilyDefinition definition, string pathName = null)
+        public Document CreateFamilyDocument(FamilyDefinition definition, string pathName)
         {
-            string title = string.IsNullOrEmpty(pathName) ? definition.Name + ".rfa" : Path.GetFileName(pathName);
-            Document document = new Document(this, pathName, title, true);
+            Document document = new Document(this, pathName, Path.GetFileName(pathName), true);
             document.InitializeFamilyDocument(definition);
             document.AddView(ViewType.FloorPlan, "Ref. Level");
             document.AddView(ViewType.ThreeD, "{3D}");
-            documents.Add(document);
             return document;
         }
 

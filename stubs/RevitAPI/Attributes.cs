@@ -6,14 +6,11 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode
     {
-        Automatic = 0,
         Manual = 1,
-        ReadOnly = 2,
     }
 
     public enum RegenerationOption
     {
-        Automatic = 0,
         Manual = 1,
     }
 
@@ -22,10 +19,7 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]
@@ -33,9 +27,6 @@ namespace Autodesk.Revit.Attributes
     {
         public RegenerationAttribute(RegenerationOption option)
         {
-            Option = option;
         }
-
-        public RegenerationOption Option { get; }
     }
 }

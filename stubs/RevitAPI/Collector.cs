@@ -7,32 +7,21 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class ElementFilter : IDisposable
+    public abstract class ElementFilter
     {
         internal ElementFilter()
-        {
-        }
-
-        public void Dispose()
         {
         }
 
         internal abstract bool Passes(Element element);
     }
 
-    public abstract class ElementQuickFilter : ElementFilter
-    {
-        internal ElementQuickFilter()
-        {
-        }
-    }
-
     /// <summary>
-    /// Passes elements whose extents meet the outline (touching counts). Extents: cable trays and conduits —
-    /// their run widened by half the larger section side; instances — the type's local extents if the host
-    /// gave them, else the box of the origin and the connector origins; model lines — their end points.
+    /// Passes elements whose extents meet the outline (touching counts). Extents: cable trays — their run
+    /// widened by half the larger section side; instances — the box of the origin and the connector origins;
+    /// model lines — their end points.
     /// </summary>
-    public class BoundingBoxIntersectsFilter : ElementQuickFilter
+    public class BoundingBoxIntersectsFilter : ElementFilter
     {
         private const double Tolerance = 1e-9;
 
@@ -55,7 +44,7 @@ namespace Autodesk.Revit.DB
     /// collector must have at least one filter before extraction (InvalidOperationException otherwise), and
     /// the (document, ids) form refuses an empty id collection. OfClass matches the class and its subclasses.
     /// </summary>
-    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
+    public class FilteredElementCollector : IEnumerable<Element>
     {
         private readonly Document document;
         private readonly List<ElementId> scope;
@@ -125,10 +114,6 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
-        }
-
-        public void Dispose()
-        {
         }
 
         private List<Element> Evaluate()

@@ -8,37 +8,11 @@ using Autodesk.Revit.StandIn;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Flag-like connector kinds: Physical = End | Curve.</summary>
+    /// <summary>Flag-like connector kinds.</summary>
     public enum ConnectorType
     {
-        Invalid = 0,
         End = 1,
         Curve = 2,
-        Physical = 3,
-        Reference = 4,
-        Logical = 8,
-        MasterSurface = 16,
-        NodeReference = 32,
-        BlankConnector = 64,
-        AnyEnd = 129,
-        AllModes = 255,
-    }
-
-    public enum Domain
-    {
-        DomainUndefined,
-        DomainHvac,
-        DomainElectrical,
-        DomainPiping,
-        DomainCableTrayConduit,
-        DomainStructural,
-    }
-
-    public interface IConnector
-    {
-        XYZ Origin { get; }
-
-        Transform CoordinateSystem { get; }
     }
 
     /// <summary>
@@ -48,16 +22,13 @@ namespace Autodesk.Revit.DB
     /// disconnecting a pair that is not connected are no-ops; connecting a connector to itself or to another
     /// connector of the same element throws ArgumentException. Deleting an element removes its links.
     /// </summary>
-    public class Connector : IConnector
+    public class Connector
     {
-        internal Connector(Element owner, int id, ConnectorType connectorType, Domain domain, string description, bool utility, ConnectorTemplate template)
+        internal Connector(Element owner, int id, string description, ConnectorTemplate template)
         {
             Owner = owner;
             Id = id;
-            ConnectorType = connectorType;
-            Domain = domain;
             Description = description ?? string.Empty;
-            Utility = utility;
             Template = template;
         }
 
@@ -66,14 +37,14 @@ namespace Autodesk.Revit.DB
 
         public Element Owner { get; }
 
-        public ConnectorType ConnectorType { get; }
-
-        public Domain Domain { get; }
+        /// <summary>The stand-in's connectors are all End connectors.</summary>
+        public ConnectorType ConnectorType => ConnectorType.End;
 
         /// <summary>Family-authored label, e.g. "1", "2".</summary>
         public string Description { get; }
 
-        public bool Utility { get; }
+        /// <summary>The stand-in's connectors are never utility connectors.</summary>
+        public bool Utility => false;
 
         public XYZ Origin => Owner.GetConnectorFrame(this).Origin;
 
@@ -117,24 +88,10 @@ namespace Autodesk.Revit.DB
             Graph.Disconnect(this, connector);
         }
 
-        /// <summary>Family connector info (LinkedConnector); null for the connectors of MEP curves.</summary>
+        /// <summary>Family connector info; null for the connectors of MEP curves.</summary>
         public MEPConnectorInfo GetMEPConnectorInfo()
         {
-            if (Template == null)
-            {
-                return null;
-            }
-            Connector linked = null;
-            if (Template.LinkedConnectorId.HasValue)
-            {
-                linked = ConnectorManager.For(Owner)?.Find(Template.LinkedConnectorId.Value);
-            }
-            return new MEPConnectorInfo(linked);
-        }
-
-        public override string ToString()
-        {
-            return "Connector " + Id + " of " + Owner + " at " + Origin;
+            return Template == null ? null : new MEPConnectorInfo();
         }
 
         internal ConnectorTemplate Template { get; }
@@ -144,31 +101,23 @@ namespace Autodesk.Revit.DB
 
     public class MEPConnectorInfo
     {
-        internal MEPConnectorInfo(Connector linkedConnector)
+        internal MEPConnectorInfo()
         {
-            LinkedConnector = linkedConnector;
         }
 
-        /// <summary>The connector of the same element this one is linked to in the family, or null.</summary>
-        public Connector LinkedConnector { get; }
+        /// <summary>The connector of the same element this one is linked to in the family: the stand-in's families link none.</summary>
+        public Connector LinkedConnector => null;
     }
 
     /// <summary>Set of connectors (non-generic enumeration, like Revit's).</summary>
-    public class ConnectorSet : APIObject, IEnumerable
+    public class ConnectorSet : IEnumerable
     {
         private readonly List<Connector> items;
-
-        public ConnectorSet()
-        {
-            items = new List<Connector>();
-        }
 
         internal ConnectorSet(IEnumerable<Connector> connectors)
         {
             items = connectors.ToList();
         }
-
-        public int Size => items.Count;
 
         public IEnumerator GetEnumerator()
         {
@@ -177,7 +126,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>The connectors of one element, ordered by Id.</summary>
-    public class ConnectorManager : APIObject
+    public class ConnectorManager
     {
         private readonly IConnectorOwner owner;
 
@@ -196,11 +145,6 @@ namespace Autodesk.Revit.DB
                 return new ConnectorManager(owner);
             }
             return null;
-        }
-
-        internal Connector Find(int id)
-        {
-            return owner.OwnedConnectors.FirstOrDefault(c => c.Id == id);
         }
     }
 

@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
 {
-    public class Application : APIObject
+    public class Application
     {
         internal Application()
         {
@@ -28,7 +28,7 @@ namespace Autodesk.Revit.Creation
         }
     }
 
-    public class ItemFactoryBase : APIObject
+    public class ItemFactoryBase
     {
         internal ItemFactoryBase(Autodesk.Revit.DB.Document document)
         {
@@ -67,7 +67,7 @@ namespace Autodesk.Revit.Creation
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(geometryCurve));
             }
             Document.EnsureModifiable();
-            DetailCurve curve = geometryCurve is Arc arc ? new DetailArc(Document, arc, view) : new DetailCurve(Document, geometryCurve, view);
+            DetailCurve curve = geometryCurve is Arc arc ? new DetailArc(Document, arc) : new DetailCurve(Document, geometryCurve);
             Document.AddElement(curve);
             return curve;
         }

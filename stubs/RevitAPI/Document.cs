@@ -10,7 +10,7 @@ using Autodesk.Revit.StandIn;
 
 namespace Autodesk.Revit.DB
 {
-    public class SaveAsOptions : APIObject
+    public class SaveAsOptions
     {
         public SaveAsOptions()
         {
@@ -36,7 +36,6 @@ namespace Autodesk.Revit.DB
         private int hostDepth;
         private View activeView;
         private FamilyDefinition familyDefinition;
-        private readonly List<string> undoHistory = new List<string>();
 
         internal Document(Autodesk.Revit.ApplicationServices.Application application, string pathName, string title, bool isFamilyDocument)
         {
@@ -88,7 +87,7 @@ namespace Autodesk.Revit.DB
             return reference == null ? null : GetElement(reference.ElementId);
         }
 
-        /// <summary>Deletes the element and what depends on it (symbols of a family, instances of a type, nested instances); returns all deleted ids.</summary>
+        /// <summary>Deletes the element and what depends on it (symbols of a family, instances of a type); returns all deleted ids.</summary>
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             return Delete(new[] { elementId });
@@ -183,7 +182,6 @@ namespace Autodesk.Revit.DB
             }
             PathName = filepath;
             Title = Path.GetFileName(filepath);
-            LastSaveAsOptions = options;
         }
 
         public override string ToString()
@@ -198,15 +196,6 @@ namespace Autodesk.Revit.DB
         /// throw ModificationOutsideTransactionException.
         /// </summary>
         public bool EnforceTransactions { get; set; } = true;
-
-        /// <summary>Stand-in host side: names of the committed undo steps (a group's Assimilate makes one step).</summary>
-        public IReadOnlyList<string> UndoHistory => undoHistory;
-
-        /// <summary>Stand-in host side: the options of the last SaveAs.</summary>
-        public SaveAsOptions LastSaveAsOptions { get; private set; }
-
-        /// <summary>Stand-in host side: every element, in id order.</summary>
-        public IReadOnlyList<Element> HostElements => elements.Values.ToList();
 
         /// <summary>Stand-in host side: runs the action as the host (no transaction needed).</summary>
         public void RunAsHost(Action action)
@@ -251,30 +240,10 @@ namespace Autodesk.Revit.DB
             return type;
         }
 
-        public ConduitType AddConduitType(string name)
-        {
-            ConduitType type = new ConduitType(this, name);
-            AddElement(type);
-            return type;
-        }
-
-        /// <summary>Stand-in host side: a new view (View3D for ThreeD, ViewPlan for plans, else a plain View).</summary>
+        /// <summary>Stand-in host side: a new view (View3D for ThreeD, else a ViewPlan).</summary>
         public View AddView(ViewType viewType, string name)
         {
-            View view;
-            switch (viewType)
-            {
-                case ViewType.ThreeD:
-                    view = new View3D(this, name);
-                    break;
-                case ViewType.FloorPlan:
-                case ViewType.CeilingPlan:
-                    view = new ViewPlan(this, viewType, name);
-                    break;
-                default:
-                    view = new View(this, viewType, name);
-                    break;
-            }
+            View view = viewType == ViewType.ThreeD ? (View)new View3D(this, name) : new ViewPlan(this, viewType, name);
             AddElement(view);
             if (activeView == null)
             {
@@ -407,24 +376,10 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not in this document.", nameof(symbol));
             }
-            FamilyInstance instance = new FamilyInstance(this, symbol, transform, null, levelId);
+            FamilyInstance instance = new FamilyInstance(this, symbol, transform, levelId);
             instance.Initialize();
             AddElement(instance);
-            instance.CreateSubComponents();
             return instance;
-        }
-
-        /// <summary>The symbol a nested sub-component uses, loading its family (by definition name) when missing.</summary>
-        internal FamilySymbol FindOrLoadNestedSymbol(SubComponentTemplate template)
-        {
-            Family family = ElementsOf<Family>().FirstOrDefault(f => f.Name == template.Family.Name);
-            if (family == null)
-            {
-                LoadDefinition(template.Family, template.Family.Name, null, out family);
-            }
-            FamilySymbol symbol = family?.Symbols.FirstOrDefault(s => s.Name == template.SymbolName) ?? family?.Symbols.FirstOrDefault();
-            symbol?.SetActiveInternal(true);
-            return symbol;
         }
 
         internal DocumentSnapshot Capture()
@@ -456,23 +411,6 @@ namespace Autodesk.Revit.DB
                 FamilyManager.Restore(snapshot.FamilyManager);
             }
             activeView = snapshot.ActiveView;
-        }
-
-        internal int UndoMark => undoHistory.Count;
-
-        internal void RecordUndo(string name)
-        {
-            undoHistory.Add(name);
-        }
-
-        internal void TruncateUndo(int mark, string replacement)
-        {
-            bool hadSteps = undoHistory.Count > mark;
-            undoHistory.RemoveRange(mark, undoHistory.Count - mark);
-            if (hadSteps && replacement != null)
-            {
-                undoHistory.Add(replacement);
-            }
         }
 
         /// <summary>Sets up a family document from a definition (called by Application.CreateFamilyDocument).</summary>
@@ -526,7 +464,6 @@ namespace Autodesk.Revit.DB
                 {
                     AddSymbol(family, symbolDefinition);
                 }
-                LoadNestedFamilies(family.Definition, options);
                 return true;
             }
 
@@ -561,31 +498,8 @@ namespace Autodesk.Revit.DB
                     }
                 }
             }
-            LoadNestedFamilies(fresh, options);
             family = existing;
             return true;
-        }
-
-        private void LoadNestedFamilies(FamilyDefinition definition, IFamilyLoadOptions options)
-        {
-            foreach (FamilyDefinition nested in definition.Symbols.SelectMany(s => s.SubComponents).Select(c => c.Family).Distinct())
-            {
-                Family existing = ElementsOf<Family>().FirstOrDefault(f => f.Name == nested.Name);
-                if (existing == null)
-                {
-                    LoadDefinition(nested, nested.Name, options, out _);
-                    continue;
-                }
-                if (options == null)
-                {
-                    continue;
-                }
-                bool inUse = existing.Symbols.Any(s => ElementsOf<FamilyInstance>().Any(i => ReferenceEquals(i.Symbol, s)));
-                if (options.OnSharedFamilyFound(existing, inUse, out FamilySource source, out bool overwriteNested) && source == FamilySource.Family)
-                {
-                    LoadDefinition(nested, nested.Name, new FixedAnswer(overwriteNested), out _);
-                }
-            }
         }
 
         private void AddSymbol(Family family, FamilySymbolDefinition symbolDefinition)
@@ -627,29 +541,6 @@ namespace Autodesk.Revit.DB
                 }
             }
             return saved;
-        }
-
-        private sealed class FixedAnswer : IFamilyLoadOptions
-        {
-            private readonly bool overwrite;
-
-            public FixedAnswer(bool overwrite)
-            {
-                this.overwrite = overwrite;
-            }
-
-            public bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues)
-            {
-                overwriteParameterValues = overwrite;
-                return true;
-            }
-
-            public bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues)
-            {
-                source = FamilySource.Family;
-                overwriteParameterValues = overwrite;
-                return true;
-            }
         }
     }
 

@@ -1,23 +1,12 @@
 // Stand-in for Revit's RevitAPI.dll: MEP curves (cable trays, conduits), their types and the document's
 // cable tray size list. Written for this project from its callers; not Autodesk code.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Autodesk.Revit.DB.Electrical;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Type of an MEP curve (cable tray type, conduit type).</summary>
-    public class MEPCurveType : ElementType
-    {
-        internal MEPCurveType(Document document, BuiltInCategory category, string name)
-            : base(document, category, name)
-        {
-        }
-    }
-
     /// <summary>
     /// A straight MEP run along a bound line. Connector 0 sits at the start and points backwards, connector 1
     /// at the end and points forwards; both have BasisY = the curve normal ("up" of the section) and
@@ -41,8 +30,8 @@ namespace Autodesk.Revit.DB
             normal = DefaultNormal(curve.Direction);
             connectors = new[]
             {
-                new Connector(this, 0, ConnectorType.End, Domain.DomainCableTrayConduit, string.Empty, false, null),
-                new Connector(this, 1, ConnectorType.End, Domain.DomainCableTrayConduit, string.Empty, false, null),
+                new Connector(this, 0, string.Empty, null),
+                new Connector(this, 1, string.Empty, null),
             };
             SetNameInternal(document.GetElement(typeId)?.Name ?? string.Empty);
             AddComputedParameters();
@@ -80,16 +69,6 @@ namespace Autodesk.Revit.DB
         IEnumerable<Connector> IConnectorOwner.OwnedConnectors => connectors;
 
         Curve ICurveHolder.HeldCurve => curve;
-
-        void ICurveHolder.SetHeldCurve(Curve value)
-        {
-            if (!(value is Line line) || !line.IsBound)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentException("An MEP curve needs a bound line.", nameof(value));
-            }
-            Document.EnsureModifiable();
-            SetLine(line);
-        }
 
         /// <summary>The "up" vector of the section (cable trays expose it as CurveNormal).</summary>
         internal XYZ Normal => normal;
@@ -149,18 +128,6 @@ namespace Autodesk.Revit.DB
             return new MEPCurve(Document, BuiltInCategory, typeId, curve, LevelId);
         }
 
-        internal void SetLine(Line line)
-        {
-            XYZ oldDirection = curve.Direction;
-            curve = line;
-            if (Math.Abs(oldDirection.DotProduct(line.Direction)) < 1 - 1e-9)
-            {
-                // The run turned: keep the normal perpendicular to the new direction.
-                XYZ projected = normal - line.Direction * normal.DotProduct(line.Direction);
-                normal = projected.IsZeroLength() ? DefaultNormal(line.Direction) : projected.Normalize();
-            }
-        }
-
         internal override object CaptureExtra()
         {
             return Tuple.Create(curve, normal, typeId);
@@ -213,45 +180,25 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class MEPSize : APIObject
+    public class MEPSize
     {
         public MEPSize(double nominalDiameter, double innerDiameter, double outerDiameter, bool usedInSizeLists, bool usedInSizing)
         {
             NominalDiameter = nominalDiameter;
-            InnerDiameter = innerDiameter;
-            OuterDiameter = outerDiameter;
-            UsedInSizeLists = usedInSizeLists;
-            UsedInSizing = usedInSizing;
         }
 
         public double NominalDiameter { get; }
-
-        internal double InnerDiameter { get; }
-
-        internal double OuterDiameter { get; }
-
-        internal bool UsedInSizeLists { get; }
-
-        internal bool UsedInSizing { get; }
     }
 }
 
 namespace Autodesk.Revit.DB.Electrical
 {
-    public class CableTrayConduitBase : MEPCurve
-    {
-        internal CableTrayConduitBase(Document document, BuiltInCategory category, ElementId typeId, Line curve, ElementId levelId)
-            : base(document, category, typeId, curve, levelId)
-        {
-        }
-    }
-
     /// <summary>
     /// A cable tray between two points. Width and height (RBS_CABLETRAY_WIDTH_PARAM / _HEIGHT_PARAM) start at
     /// the type's DefaultWidth / DefaultHeight. CurveNormal is the section's "up" vector: world Z made
     /// perpendicular to the run for non-vertical runs, Y for vertical runs; it turns with the tray.
     /// </summary>
-    public class CableTray : CableTrayConduitBase
+    public class CableTray : MEPCurve
     {
         internal CableTray(Document document, ElementId typeId, Line curve, ElementId levelId)
             : base(document, BuiltInCategory.OST_CableTray, typeId, curve, levelId)
@@ -270,8 +217,8 @@ namespace Autodesk.Revit.DB.Electrical
             Line line = document.CheckRun(startPoint, endPoint, levelId);
             document.EnsureModifiable();
             CableTray tray = new CableTray(document, cableTrayType, line, levelId);
-            tray.AddParameter(Parameter.CreateBuiltIn(tray, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, StorageType.Double, false, ParameterOrigin.BuiltIn));
-            tray.AddParameter(Parameter.CreateBuiltIn(tray, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, StorageType.Double, false, ParameterOrigin.BuiltIn));
+            tray.AddParameter(Parameter.CreateBuiltIn(tray, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, StorageType.Double, ParameterOrigin.BuiltIn));
+            tray.AddParameter(Parameter.CreateBuiltIn(tray, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, StorageType.Double, ParameterOrigin.BuiltIn));
             tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).RawValue = type.DefaultWidth;
             tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).RawValue = type.DefaultHeight;
             document.AddElement(tray);
@@ -284,30 +231,12 @@ namespace Autodesk.Revit.DB.Electrical
         }
     }
 
-    /// <summary>A conduit between two points (round: its normal is only used for the connector frames).</summary>
-    public class Conduit : CableTrayConduitBase
+    /// <summary>A conduit (the add-in looks for them; the stand-in creates none).</summary>
+    public class Conduit : MEPCurve
     {
         internal Conduit(Document document, ElementId typeId, Line curve, ElementId levelId)
             : base(document, BuiltInCategory.OST_Conduit, typeId, curve, levelId)
         {
-        }
-
-        public static Conduit Create(Document document, ElementId conduitType, XYZ startPoint, XYZ endPoint, ElementId levelId)
-        {
-            if (!(document.GetElement(conduitType) is ConduitType))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The type is not a conduit type of this document.", nameof(conduitType));
-            }
-            Line line = document.CheckRun(startPoint, endPoint, levelId);
-            document.EnsureModifiable();
-            Conduit conduit = new Conduit(document, conduitType, line, levelId);
-            document.AddElement(conduit);
-            return conduit;
-        }
-
-        internal override MEPCurve CreateSameKind()
-        {
-            return new Conduit(Document, GetTypeId(), Line, LevelId);
         }
     }
 
@@ -315,22 +244,22 @@ namespace Autodesk.Revit.DB.Electrical
     /// A cable tray type. Its default fittings are the ElementId parameters RBS_CURVETYPE_DEFAULT_ELBOW_PARAM,
     /// _HORIZONTAL_BEND_PARAM and _TEE_PARAM.
     /// </summary>
-    public class CableTrayType : MEPCurveType
+    public class CableTrayType : ElementType
     {
         internal CableTrayType(Document document, string name)
             : base(document, BuiltInCategory.OST_CableTray, name)
         {
         }
 
-        /// <summary>Stand-in host side: width given to new trays of this type (feet).</summary>
-        public double DefaultWidth { get; set; } = 1.0;
+        /// <summary>Width given to new trays of this type (feet).</summary>
+        internal double DefaultWidth => 1.0;
 
-        /// <summary>Stand-in host side: height given to new trays of this type (feet).</summary>
-        public double DefaultHeight { get; set; } = 1.0 / 3.0;
+        /// <summary>Height given to new trays of this type (feet).</summary>
+        internal double DefaultHeight => 1.0 / 3.0;
 
         internal override ElementType CreateDuplicate(string name)
         {
-            return new CableTrayType(Document, name) { DefaultWidth = DefaultWidth, DefaultHeight = DefaultHeight };
+            return new CableTrayType(Document, name);
         }
 
         internal static CableTrayType CreateInternal(Document document, string name)
@@ -343,27 +272,14 @@ namespace Autodesk.Revit.DB.Electrical
                 BuiltInParameter.RBS_CURVETYPE_DEFAULT_TEE_PARAM,
             })
             {
-                type.AddParameter(Parameter.CreateBuiltIn(type, parameterId, StorageType.ElementId, false, ParameterOrigin.BuiltIn));
+                type.AddParameter(Parameter.CreateBuiltIn(type, parameterId, StorageType.ElementId, ParameterOrigin.BuiltIn));
             }
             return type;
         }
     }
 
-    public class ConduitType : MEPCurveType
-    {
-        internal ConduitType(Document document, string name)
-            : base(document, BuiltInCategory.OST_Conduit, name)
-        {
-        }
-
-        internal override ElementType CreateDuplicate(string name)
-        {
-            return new ConduitType(Document, name);
-        }
-    }
-
     /// <summary>The document's list of cable tray sizes.</summary>
-    public class CableTraySizes : APIObject
+    public class CableTraySizes
     {
         private readonly Document document;
 
@@ -400,7 +316,7 @@ namespace Autodesk.Revit.DB.Electrical
         internal List<MEPSize> Sizes { get; set; } = new List<MEPSize>();
     }
 
-    public class CableTraySizeIterator : APIObject, IEnumerator<MEPSize>
+    public class CableTraySizeIterator
     {
         private readonly List<MEPSize> sizes;
         private int position = -1;
@@ -412,8 +328,6 @@ namespace Autodesk.Revit.DB.Electrical
 
         public MEPSize Current => position >= 0 && position < sizes.Count ? sizes[position] : null;
 
-        object IEnumerator.Current => Current;
-
         public bool MoveNext()
         {
             if (position < sizes.Count)
@@ -421,11 +335,6 @@ namespace Autodesk.Revit.DB.Electrical
                 position++;
             }
             return position < sizes.Count;
-        }
-
-        public void Reset()
-        {
-            position = -1;
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Revit's RevitAPI.dll: element identity, the element base class, categories, locations,
 // levels, views and sketch/model curves. Written for this project from its callers; not Autodesk code.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -67,92 +66,40 @@ namespace Autodesk.Revit.DB
             return !(left == right);
         }
 
-        public static bool operator <(ElementId left, ElementId right)
-        {
-            return left.IntegerValue < right.IntegerValue;
-        }
-
-        public static bool operator >(ElementId left, ElementId right)
-        {
-            return left.IntegerValue > right.IntegerValue;
-        }
-
         public override string ToString()
         {
             return IntegerValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
-    /// <summary>Result of a pick: the element and, for point picks, the picked point.</summary>
-    public class Reference : APIObject
+    /// <summary>Result of a pick (the stand-in's picks never return one, see Selection).</summary>
+    public class Reference
     {
-        public Reference(Element element)
-        {
-            if (element == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(element));
-            }
-            ElementId = element.Id;
-        }
-
-        internal Reference(ElementId elementId, XYZ globalPoint)
-        {
-            ElementId = elementId;
-            GlobalPoint = globalPoint;
-        }
-
         public ElementId ElementId { get; }
 
-        /// <summary>The picked point for ObjectType.PointOnElement picks; null otherwise.</summary>
         public XYZ GlobalPoint { get; }
     }
 
     /// <summary>A set of elements (the selection handed to an external command).</summary>
-    public class ElementSet : APIObject, IEnumerable
+    public class ElementSet
     {
-        private readonly List<Element> items = new List<Element>();
-
         public ElementSet()
         {
         }
-
-        public int Size => items.Count;
-
-        public bool Insert(Element item)
-        {
-            if (item == null || items.Contains(item))
-            {
-                return false;
-            }
-            items.Add(item);
-            return true;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
     }
 
-    public class Category : APIObject
+    public class Category
     {
-        internal Category(BuiltInCategory builtInCategory, string name)
+        internal Category(BuiltInCategory builtInCategory)
         {
             Id = new ElementId(builtInCategory);
-            Name = name;
         }
 
         public ElementId Id { get; }
-
-        internal string Name { get; }
-    }
-
-    public class CategoryNameMap : APIObject
-    {
     }
 
     /// <summary>The document's categories, created on first use for each BuiltInCategory.</summary>
-    public class Categories : CategoryNameMap
+    public class Categories
     {
         private readonly Dictionary<BuiltInCategory, Category> items = new Dictionary<BuiltInCategory, Category>();
 
@@ -168,14 +115,14 @@ namespace Autodesk.Revit.DB
             }
             if (!items.TryGetValue(categoryId, out Category category))
             {
-                category = new Category(categoryId, CategoryNames.NameOf(categoryId));
+                category = new Category(categoryId);
                 items.Add(categoryId, category);
             }
             return category;
         }
     }
 
-    public class Settings : APIObject
+    public class Settings
     {
         internal Settings()
         {
@@ -189,7 +136,7 @@ namespace Autodesk.Revit.DB
     /// storage. get_Parameter looks only at this element's own table (an instance's type parameters are on
     /// its Symbol). Every change needs an open Transaction (see Document.EnforceTransactions).
     /// </summary>
-    public class Element : IDisposable
+    public class Element
     {
         private readonly List<Parameter> parameters = new List<Parameter>();
         private Dictionary<Guid, Entity> entities = new Dictionary<Guid, Entity>();
@@ -292,11 +239,6 @@ namespace Autodesk.Revit.DB
             return view != null && IsModelElement;
         }
 
-        internal bool IsHidden(View view)
-        {
-            return view != null && view.HiddenIds.Contains(Id);
-        }
-
         /// <summary>The stand-in has no element geometry: always null.</summary>
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
@@ -313,10 +255,6 @@ namespace Autodesk.Revit.DB
             return new GeometryElement(Enumerable.Empty<GeometryObject>());
         }
 
-        public void Dispose()
-        {
-        }
-
         public override string ToString()
         {
             return GetType().Name + " " + Id + " '" + name + "'";
@@ -328,35 +266,32 @@ namespace Autodesk.Revit.DB
         /// Stand-in host side: gives the element a shared parameter (by GUID) with a name, storage type and
         /// optional start value. Needs no transaction. Returns the existing one if the GUID is already there.
         /// </summary>
-        public Parameter AddSharedParameter(Guid guid, string parameterName, StorageType storageType, object value = null, bool isReadOnly = false)
+        public Parameter AddSharedParameter(Guid guid, string parameterName, StorageType storageType, object value = null)
         {
             Parameter existing = get_Parameter(guid);
             if (existing != null)
             {
                 return existing;
             }
-            Parameter parameter = Parameter.CreateShared(this, guid, parameterName, storageType, isReadOnly, ParameterOrigin.Host);
+            Parameter parameter = Parameter.CreateShared(this, guid, parameterName, storageType, ParameterOrigin.Host);
             parameter.RawValue = Parameter.Coerce(storageType, value);
             AddParameter(parameter);
             return parameter;
         }
 
         /// <summary>Stand-in host side: gives the element a stored built-in parameter. Needs no transaction.</summary>
-        public Parameter AddBuiltInParameter(BuiltInParameter parameterId, StorageType storageType, object value = null, bool isReadOnly = false)
+        public Parameter AddBuiltInParameter(BuiltInParameter parameterId, StorageType storageType, object value = null)
         {
             Parameter existing = get_Parameter(parameterId);
             if (existing != null)
             {
                 return existing;
             }
-            Parameter parameter = Parameter.CreateBuiltIn(this, parameterId, storageType, isReadOnly, ParameterOrigin.Host);
+            Parameter parameter = Parameter.CreateBuiltIn(this, parameterId, storageType, ParameterOrigin.Host);
             parameter.RawValue = Parameter.Coerce(storageType, value);
             AddParameter(parameter);
             return parameter;
         }
-
-        /// <summary>Stand-in host side: the element's parameters (instance table only).</summary>
-        public IReadOnlyList<Parameter> HostParameters => parameters;
 
         #endregion
 
@@ -516,14 +451,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class InsertableObject : ElementType
-    {
-        internal InsertableObject(Document document, BuiltInCategory category, string name)
-            : base(document, category, name)
-        {
-        }
-    }
-
     /// <summary>Base of placed instances: their total transform.</summary>
     public abstract class Instance : Element
     {
@@ -537,7 +464,7 @@ namespace Autodesk.Revit.DB
         public abstract Transform GetTransform();
     }
 
-    public abstract class Location : APIObject
+    public abstract class Location
     {
     }
 
@@ -573,36 +500,15 @@ namespace Autodesk.Revit.DB
             this.owner = owner;
         }
 
-        public Curve Curve
-        {
-            get => owner.HeldCurve;
-            set
-            {
-                if (value == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(value));
-                }
-                owner.SetHeldCurve(value);
-            }
-        }
+        public Curve Curve => owner.HeldCurve;
     }
 
     internal interface ICurveHolder
     {
         Curve HeldCurve { get; }
-
-        void SetHeldCurve(Curve curve);
     }
 
-    public class DatumPlane : Element
-    {
-        internal DatumPlane(Document document, BuiltInCategory category, string name)
-            : base(document, category, name)
-        {
-        }
-    }
-
-    public class Level : DatumPlane
+    public class Level : Element
     {
         private double elevation;
 
@@ -627,23 +533,12 @@ namespace Autodesk.Revit.DB
 
     public enum ViewType
     {
-        Undefined,
         FloorPlan,
-        CeilingPlan,
-        Elevation,
         ThreeD,
-        Schedule,
-        DrawingSheet,
-        DraftingView,
-        Legend,
-        Section,
-        Detail,
     }
 
     public class View : Element
     {
-        private HashSet<ElementId> hiddenIds = new HashSet<ElementId>();
-
         internal View(Document document, ViewType viewType, string name)
             : base(document, BuiltInCategory.OST_Views, name)
         {
@@ -652,6 +547,7 @@ namespace Autodesk.Revit.DB
 
         public ViewType ViewType { get; }
 
+        /// <summary>Checks that the elements can be hidden; the stand-in draws nothing, so it keeps no hidden state.</summary>
         public void HideElements(ICollection<ElementId> elementIds)
         {
             if (elementIds == null)
@@ -667,25 +563,6 @@ namespace Autodesk.Revit.DB
                 }
             }
             Document.EnsureModifiable();
-            foreach (ElementId id in elementIds)
-            {
-                hiddenIds.Add(id);
-            }
-        }
-
-        /// <summary>Stand-in host side: ids hidden in this view by HideElements.</summary>
-        public IReadOnlyCollection<ElementId> HostHiddenElementIds => hiddenIds.ToList();
-
-        internal HashSet<ElementId> HiddenIds => hiddenIds;
-
-        internal override object CaptureExtra()
-        {
-            return new HashSet<ElementId>(hiddenIds);
-        }
-
-        internal override void RestoreExtra(object state)
-        {
-            hiddenIds = new HashSet<ElementId>((HashSet<ElementId>)state);
         }
     }
 
@@ -744,28 +621,11 @@ namespace Autodesk.Revit.DB
             this.curve = curve;
         }
 
-        public Curve GeometryCurve
-        {
-            get => curve;
-            internal set
-            {
-                if (value == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(value));
-                }
-                Document.EnsureModifiable();
-                curve = value;
-            }
-        }
+        public Curve GeometryCurve => curve;
 
         public override Location Location => new LocationCurve(this);
 
         Curve ICurveHolder.HeldCurve => curve;
-
-        void ICurveHolder.SetHeldCurve(Curve value)
-        {
-            GeometryCurve = value;
-        }
 
         internal override bool IsModelElement => true;
 
@@ -813,19 +673,16 @@ namespace Autodesk.Revit.DB
 
     public class DetailCurve : CurveElement
     {
-        internal DetailCurve(Document document, Curve curve, View view)
+        internal DetailCurve(Document document, Curve curve)
             : base(document, curve, BuiltInCategory.OST_Lines)
         {
-            OwnerViewId = view?.Id ?? ElementId.InvalidElementId;
         }
-
-        internal ElementId OwnerViewId { get; }
     }
 
     public class DetailArc : DetailCurve
     {
-        internal DetailArc(Document document, Arc arc, View view)
-            : base(document, arc, view)
+        internal DetailArc(Document document, Arc arc)
+            : base(document, arc)
         {
         }
     }

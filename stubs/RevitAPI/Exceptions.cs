@@ -1,6 +1,5 @@
 // Stand-in for Revit's RevitAPI.dll: the Autodesk.Revit.Exceptions types the stand-in throws.
 // Written for this project from its callers; not Autodesk code.
-using System;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("RevitAPIUI")]
@@ -10,10 +9,6 @@ namespace Autodesk.Revit.Exceptions
     /// <summary>Base of the Revit-specific exceptions that are not argument or state errors.</summary>
     public class ApplicationException : System.ApplicationException
     {
-        public ApplicationException()
-        {
-        }
-
         public ApplicationException(string message)
             : base(message)
         {
@@ -23,10 +18,6 @@ namespace Autodesk.Revit.Exceptions
     /// <summary>A bad argument; derives from System.ArgumentException so plain catches see it.</summary>
     public class ArgumentException : System.ArgumentException
     {
-        public ArgumentException()
-        {
-        }
-
         public ArgumentException(string message)
             : base(message)
         {
@@ -66,10 +57,6 @@ namespace Autodesk.Revit.Exceptions
     /// <summary>An operation in the wrong state; derives from System.InvalidOperationException.</summary>
     public class InvalidOperationException : System.InvalidOperationException
     {
-        public InvalidOperationException()
-        {
-        }
-
         public InvalidOperationException(string message)
             : base(message)
         {
@@ -94,22 +81,6 @@ namespace Autodesk.Revit.Exceptions
         }
 
         public OperationCanceledException(string message)
-            : base(message)
-        {
-        }
-    }
-
-    public class InvalidObjectException : InvalidOperationException
-    {
-        public InvalidObjectException()
-            : base("The referenced object is not valid, possibly because it has been deleted from the database, or its creation was undone.")
-        {
-        }
-    }
-
-    public class FileNotFoundException : ApplicationException
-    {
-        public FileNotFoundException(string message)
             : base(message)
         {
         }

@@ -17,20 +17,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         private static readonly object RegistryLock = new object();
         private readonly List<Field> fields;
 
-        internal Schema(Guid guid, string schemaName, IEnumerable<Field> fields)
+        internal Schema(Guid guid, IEnumerable<Field> fields)
         {
             GUID = guid;
-            SchemaName = schemaName;
             this.fields = fields.ToList();
-            foreach (Field field in this.fields)
-            {
-                field.Schema = this;
-            }
         }
 
         internal Guid GUID { get; }
-
-        internal string SchemaName { get; }
 
         public static Schema Lookup(Guid guid)
         {
@@ -40,31 +33,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             }
         }
 
-        internal static IList<Schema> ListSchemas()
-        {
-            lock (RegistryLock)
-            {
-                return Registry.Values.ToList();
-            }
-        }
-
         internal Field GetField(string fieldName)
         {
             return fields.FirstOrDefault(f => f.FieldName == fieldName);
-        }
-
-        internal IList<Field> ListFields()
-        {
-            return fields.ToList();
-        }
-
-        /// <summary>Stand-in host side: forgets every registered schema (for test isolation).</summary>
-        public static void ClearRegistry()
-        {
-            lock (RegistryLock)
-            {
-                Registry.Clear();
-            }
         }
 
         internal static Schema Register(Schema schema)
@@ -92,8 +63,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public string FieldName { get; }
 
         public Type ValueType { get; }
-
-        public Schema Schema { get; internal set; }
     }
 
     public class FieldBuilder
@@ -163,7 +132,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             {
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The schema has no name.");
             }
-            return Schema.Register(new Schema(guid, schemaName, fields.Select(f => new Field(f.FieldName, f.ValueType))));
+            return Schema.Register(new Schema(guid, fields.Select(f => new Field(f.FieldName, f.ValueType))));
         }
     }
 

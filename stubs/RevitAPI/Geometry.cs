@@ -1,20 +1,11 @@
 // Stand-in for Revit's RevitAPI.dll: points, vectors, transforms, curves and planes with real double math.
 // Written for this project from its callers; not Autodesk code.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Base of the small API value objects.</summary>
-    public abstract class APIObject : IDisposable
-    {
-        public void Dispose()
-        {
-        }
-    }
-
     /// <summary>
     /// Immutable point or vector in feet.
     /// Tolerances: IsAlmostEqualTo(XYZ) uses a distance of 1e-9; IsAlmostEqualTo(XYZ, tolerance) compares the
@@ -24,11 +15,6 @@ namespace Autodesk.Revit.DB
     public class XYZ
     {
         internal const double DefaultTolerance = 1e-9;
-
-        public XYZ()
-            : this(0, 0, 0)
-        {
-        }
 
         public XYZ(double x, double y, double z)
         {
@@ -159,7 +145,7 @@ namespace Autodesk.Revit.DB
     /// Affine transform: origin plus three basis vectors (columns). Rotations, translations and reflections
     /// are built with real math; a reflection gives a left-handed basis (negative determinant).
     /// </summary>
-    public class Transform : APIObject
+    public class Transform
     {
         internal Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
         {
@@ -169,8 +155,6 @@ namespace Autodesk.Revit.DB
             BasisZ = basisZ;
         }
 
-        internal static Transform Identity => new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
-
         public XYZ Origin { get; }
 
         public XYZ BasisX { get; }
@@ -178,10 +162,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisY { get; }
 
         public XYZ BasisZ { get; }
-
-        internal double Determinant => BasisX.DotProduct(BasisY.CrossProduct(BasisZ));
-
-        internal bool HasReflection => Determinant < 0;
 
         public static Transform CreateTranslation(XYZ vector)
         {
@@ -235,32 +215,6 @@ namespace Autodesk.Revit.DB
             return new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
         }
 
-        internal Transform Inverse
-        {
-            get
-            {
-                double det = Determinant;
-                if (Math.Abs(det) < 1e-15)
-                {
-                    throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transform is not invertible.");
-                }
-                // Rows of the inverse of the column matrix [X Y Z] are the cross products divided by det.
-                XYZ r0 = BasisY.CrossProduct(BasisZ) * (1 / det);
-                XYZ r1 = BasisZ.CrossProduct(BasisX) * (1 / det);
-                XYZ r2 = BasisX.CrossProduct(BasisY) * (1 / det);
-                XYZ bx = new XYZ(r0.X, r1.X, r2.X);
-                XYZ by = new XYZ(r0.Y, r1.Y, r2.Y);
-                XYZ bz = new XYZ(r0.Z, r1.Z, r2.Z);
-                Transform linear = new Transform(XYZ.Zero, bx, by, bz);
-                return new Transform(linear.OfVector(Origin).Negate(), bx, by, bz);
-            }
-        }
-
-        public override string ToString()
-        {
-            return "Origin " + Origin + " X " + BasisX + " Y " + BasisY + " Z " + BasisZ;
-        }
-
         /// <summary>Rodrigues' rotation of v about the unit axis k.</summary>
         private static XYZ Rotate(XYZ v, XYZ k, double angle)
         {
@@ -277,33 +231,24 @@ namespace Autodesk.Revit.DB
         Subset,
         Superset,
         Equal,
-        BothEmpty,
-        LeftEmpty,
-        RightEmpty,
     }
 
-    public abstract class GeometryObject : APIObject
+    public abstract class GeometryObject
     {
     }
 
     /// <summary>Closest point or intersection point of a curve query.</summary>
-    public class IntersectionResult : APIObject
+    public class IntersectionResult
     {
-        internal IntersectionResult(XYZ point, double parameter, double distance)
+        internal IntersectionResult(XYZ point)
         {
             XYZPoint = point;
-            Parameter = parameter;
-            Distance = distance;
         }
 
         public XYZ XYZPoint { get; }
-
-        internal double Parameter { get; }
-
-        internal double Distance { get; }
     }
 
-    public class IntersectionResultArray : APIObject, IEnumerable
+    public class IntersectionResultArray
     {
         private readonly List<IntersectionResult> items = new List<IntersectionResult>();
 
@@ -319,11 +264,6 @@ namespace Autodesk.Revit.DB
         {
             items.Add(item);
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
     }
 
     public abstract class Curve : GeometryObject
@@ -335,8 +275,6 @@ namespace Autodesk.Revit.DB
         internal const double IntersectionTolerance = 1e-6;
 
         internal abstract bool IsBound { get; }
-
-        public abstract double Length { get; }
 
         /// <summary>0 = start, 1 = end. Throws for unbound curves.</summary>
         public abstract XYZ GetEndPoint(int index);
@@ -377,7 +315,7 @@ namespace Autodesk.Revit.DB
 
         internal override bool IsBound => isBound;
 
-        public override double Length => isBound ? (end - start).GetLength() : double.PositiveInfinity;
+        private double Length => isBound ? (end - start).GetLength() : double.PositiveInfinity;
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
@@ -434,8 +372,7 @@ namespace Autodesk.Revit.DB
             {
                 t = Math.Max(0, Math.Min(Length, t));
             }
-            XYZ closest = start + Direction * t;
-            return new IntersectionResult(closest, t, closest.DistanceTo(point));
+            return new IntersectionResult(start + Direction * t);
         }
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
@@ -467,7 +404,7 @@ namespace Autodesk.Revit.DB
                 return SetComparisonResult.Disjoint;
             }
             resultArray = new IntersectionResultArray();
-            resultArray.Append(new IntersectionResult(p, s, 0));
+            resultArray.Append(new IntersectionResult(p));
             return SetComparisonResult.Overlap;
         }
 
@@ -537,10 +474,10 @@ namespace Autodesk.Revit.DB
                 return SetComparisonResult.Superset;
             }
             resultArray = new IntersectionResultArray();
-            resultArray.Append(new IntersectionResult(start + Direction * lo, lo, 0));
+            resultArray.Append(new IntersectionResult(start + Direction * lo));
             if (hi - lo > tol)
             {
-                resultArray.Append(new IntersectionResult(start + Direction * hi, hi, 0));
+                resultArray.Append(new IntersectionResult(start + Direction * hi));
             }
             return SetComparisonResult.Overlap;
         }
@@ -573,8 +510,6 @@ namespace Autodesk.Revit.DB
 
         internal override bool IsBound => true;
 
-        public override double Length => Radius * (EndAngle - StartAngle);
-
         public static Arc Create(Plane plane, double radius, double startAngle, double endAngle)
         {
             if (radius <= 0 || endAngle <= startAngle)
@@ -603,8 +538,7 @@ namespace Autodesk.Revit.DB
                 double toEnd = GetEndPoint(1).DistanceTo(point);
                 angle = toStart <= toEnd ? StartAngle : EndAngle;
             }
-            XYZ closest = PointAt(angle);
-            return new IntersectionResult(closest, angle, closest.DistanceTo(point));
+            return new IntersectionResult(PointAt(angle));
         }
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
@@ -623,12 +557,8 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public abstract class Surface : GeometryObject
-    {
-    }
-
     /// <summary>Plane with an origin, unit normal and an orthonormal in-plane basis.</summary>
-    public class Plane : Surface
+    public class Plane : GeometryObject
     {
         private Plane(XYZ origin, XYZ xVec, XYZ yVec, XYZ normal)
         {
@@ -670,25 +600,16 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public abstract class Face : GeometryObject
+    /// <summary>A face (the stand-in has no element geometry, so none is ever made).</summary>
+    public class PlanarFace : GeometryObject
     {
-    }
-
-    public class PlanarFace : Face
-    {
-        internal PlanarFace(XYZ origin, XYZ faceNormal)
-        {
-            Origin = origin;
-            FaceNormal = faceNormal;
-        }
-
         public XYZ Origin { get; }
 
         public XYZ FaceNormal { get; }
     }
 
     /// <summary>Element geometry; the stand-in has no solids, so it is empty unless it wraps an instance.</summary>
-    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    public class GeometryElement : GeometryObject
     {
         private readonly List<GeometryObject> objects;
 
@@ -700,11 +621,6 @@ namespace Autodesk.Revit.DB
         public IEnumerator<GeometryObject> GetEnumerator()
         {
             return objects.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -718,14 +634,14 @@ namespace Autodesk.Revit.DB
         public Transform Transform { get; }
     }
 
-    public class Options : APIObject
+    public class Options
     {
         public Options()
         {
         }
     }
 
-    public class BoundingBoxXYZ : APIObject
+    public class BoundingBoxXYZ
     {
         public BoundingBoxXYZ()
         {
@@ -737,7 +653,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>Axis-aligned box given by two corners.</summary>
-    public class Outline : APIObject
+    public class Outline
     {
         public Outline(XYZ minimumPoint, XYZ maximumPoint)
         {

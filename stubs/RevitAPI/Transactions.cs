@@ -10,9 +10,6 @@ namespace Autodesk.Revit.DB
         Started,
         RolledBack,
         Committed,
-        Pending,
-        Error,
-        Proceed,
     }
 
     /// <summary>
@@ -70,7 +67,6 @@ namespace Autodesk.Revit.DB
             document.OpenTransaction = null;
             snapshot = null;
             status = TransactionStatus.Committed;
-            document.RecordUndo(name);
             return status;
         }
 
@@ -107,27 +103,19 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// Groups transactions: RollBack undoes everything committed since Start, Assimilate keeps it as one undo
-    /// step, Commit keeps the inner steps. Cannot be started, closed or rolled back while a transaction is
-    /// open; groups nest and must be closed innermost first. Dispose rolls back a group still open.
+    /// Groups transactions: RollBack undoes everything committed since Start, Assimilate keeps it. Cannot be
+    /// started, closed or rolled back while a transaction is open; groups nest and must be closed innermost
+    /// first. Dispose rolls back a group still open.
     /// </summary>
     public class TransactionGroup : IDisposable
     {
         private readonly Document document;
-        private string name;
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private DocumentSnapshot snapshot;
-        private int undoMark;
-
-        public TransactionGroup(Document document)
-            : this(document, null)
-        {
-        }
 
         public TransactionGroup(Document document, string name)
         {
             this.document = document ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(document));
-            this.name = name;
         }
 
         public TransactionStatus Start()
@@ -141,29 +129,13 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction group cannot be started while a transaction is open.");
             }
             snapshot = document.Capture();
-            undoMark = document.UndoMark;
             document.OpenGroups.Push(this);
             status = TransactionStatus.Started;
             return status;
         }
 
-        public TransactionStatus Start(string transactionName)
-        {
-            name = transactionName;
-            return Start();
-        }
-
-        /// <summary>Keeps the changes and merges the inner transactions into one undo step named after the group.</summary>
+        /// <summary>Keeps the changes (one undo step in Revit).</summary>
         public TransactionStatus Assimilate()
-        {
-            Close();
-            document.TruncateUndo(undoMark, name ?? string.Empty);
-            status = TransactionStatus.Committed;
-            return status;
-        }
-
-        /// <summary>Keeps the changes and the inner transactions as separate undo steps.</summary>
-        public TransactionStatus Commit()
         {
             Close();
             status = TransactionStatus.Committed;
@@ -174,7 +146,6 @@ namespace Autodesk.Revit.DB
         {
             Close();
             document.Restore(snapshot);
-            document.TruncateUndo(undoMark, null);
             status = TransactionStatus.RolledBack;
             return status;
         }

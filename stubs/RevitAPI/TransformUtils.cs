@@ -7,9 +7,8 @@ namespace Autodesk.Revit.DB
 {
     /// <summary>
     /// Rigid moves of elements. Family instances get a new transform (so LocationPoint, Hand/Facing
-    /// orientation, connector origins and frames, nested sub-components follow); cable trays, conduits and
-    /// model lines get a new curve (and trays a turned CurveNormal). Links between connectors are kept; attached
-    /// elements are not dragged along.
+    /// orientation, connector origins and frames follow); cable trays and model lines get a new curve (and
+    /// trays a turned CurveNormal). Links between connectors are kept; attached elements are not dragged along.
     /// </summary>
     public static class ElementTransformUtils
     {
@@ -111,10 +110,6 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The element " + element.Id + " cannot be copied.");
             }
             document.AddElement(copy);
-            if (copy is FamilyInstance instance)
-            {
-                instance.CreateSubComponents();
-            }
             return copy;
         }
     }

@@ -11,9 +11,7 @@ namespace Autodesk.Revit.UI
 {
     public enum Result
     {
-        Failed = -1,
         Succeeded = 0,
-        Cancelled = 1,
     }
 
     public interface IExternalCommand
@@ -33,10 +31,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in host side: the data Revit hands to a command it runs.</summary>
         public ExternalCommandData(UIApplication application)
         {
-            Application = application;
         }
-
-        public UIApplication Application { get; }
     }
 
     public interface IExternalEventHandler
@@ -50,19 +45,16 @@ namespace Autodesk.Revit.UI
     {
         Accepted,
         Pending,
-        Denied,
-        TimedOut,
     }
 
     /// <summary>
     /// Raise() only queues the event (Accepted; Pending if it is already queued). The handler's Execute runs when
     /// the host calls UIApplication.Idle(), as Revit runs it when idle.
     /// </summary>
-    public class ExternalEvent : IDisposable
+    public class ExternalEvent
     {
         private static readonly List<ExternalEvent> Queue = new List<ExternalEvent>();
         private readonly IExternalEventHandler handler;
-        private bool disposed;
 
         private ExternalEvent(IExternalEventHandler handler)
         {
@@ -80,10 +72,6 @@ namespace Autodesk.Revit.UI
 
         public ExternalEventRequest Raise()
         {
-            if (disposed)
-            {
-                return ExternalEventRequest.Denied;
-            }
             lock (Queue)
             {
                 if (Queue.Contains(this))
@@ -92,15 +80,6 @@ namespace Autodesk.Revit.UI
                 }
                 Queue.Add(this);
                 return ExternalEventRequest.Accepted;
-            }
-        }
-
-        public void Dispose()
-        {
-            disposed = true;
-            lock (Queue)
-            {
-                Queue.Remove(this);
             }
         }
 
@@ -150,39 +129,23 @@ namespace Autodesk.Revit.UI
 
     public class RevitCommandId
     {
-        private RevitCommandId(PostableCommand command)
+        private RevitCommandId()
         {
-            PostableCommand = command;
-            Name = "ID_" + command.ToString().ToUpperInvariant();
         }
-
-        internal string Name { get; }
-
-        /// <summary>Stand-in host side: the command this id stands for.</summary>
-        public PostableCommand PostableCommand { get; }
 
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
         {
-            return new RevitCommandId(postableCommand);
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            return new RevitCommandId();
         }
     }
 
     /// <summary>
     /// The running Revit session. Host side: ActivateDocument makes a document the active UIDocument; Idle()
-    /// runs one idle cycle — raised external events (their handlers' Execute), then posted commands (their
-    /// host actions), then the Idling event.
+    /// runs one idle cycle — raised external events (their handlers' Execute), then the Idling event.
     /// </summary>
     public class UIApplication
     {
         private readonly Dictionary<Document, UIDocument> uiDocuments = new Dictionary<Document, UIDocument>();
-        private readonly List<RevitCommandId> postedCommands = new List<RevitCommandId>();
-        private readonly Queue<RevitCommandId> pendingCommands = new Queue<RevitCommandId>();
-        private readonly Dictionary<PostableCommand, Action<UIApplication>> commandHandlers = new Dictionary<PostableCommand, Action<UIApplication>>();
 
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application)
         {
@@ -196,15 +159,13 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<IdlingEventArgs> Idling;
 
-        /// <summary>Queues a Revit command to run after the current API call returns (at the next idle cycle).</summary>
+        /// <summary>Posts a Revit command; the stand-in has no built-in commands to run, so nothing follows.</summary>
         public void PostCommand(RevitCommandId commandId)
         {
             if (commandId == null)
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(commandId));
             }
-            postedCommands.Add(commandId);
-            pendingCommands.Enqueue(commandId);
         }
 
         #region Stand-in host side (not Revit API)
@@ -226,38 +187,15 @@ namespace Autodesk.Revit.UI
             return uiDocument;
         }
 
-        /// <summary>Stand-in host side: every command posted so far, in order.</summary>
-        public IReadOnlyList<RevitCommandId> PostedCommands => postedCommands;
-
-        /// <summary>Stand-in host side: what Revit does when the posted command runs (e.g. create the converted tray run).</summary>
-        public void SetPostedCommandHandler(PostableCommand command, Action<UIApplication> handler)
-        {
-            commandHandlers[command] = handler;
-        }
-
-        /// <summary>
-        /// Stand-in host side: one idle cycle. Runs the external events raised before the call, then the posted
-        /// commands (including those posted by the handlers just run), then raises Idling once.
-        /// </summary>
+        /// <summary>Stand-in host side: one idle cycle. Runs the external events raised before the call, then raises Idling once.</summary>
         public void Idle()
         {
             foreach (ExternalEvent externalEvent in ExternalEvent.TakePending())
             {
                 externalEvent.Run(this);
             }
-            while (pendingCommands.Count > 0)
-            {
-                RevitCommandId command = pendingCommands.Dequeue();
-                if (commandHandlers.TryGetValue(command.PostableCommand, out Action<UIApplication> handler))
-                {
-                    handler(this);
-                }
-            }
             Idling?.Invoke(this, new IdlingEventArgs());
         }
-
-        /// <summary>Stand-in host side: number of Idling subscribers.</summary>
-        public int IdlingSubscriberCount => Idling?.GetInvocationList().Length ?? 0;
 
         #endregion
     }
@@ -265,8 +203,6 @@ namespace Autodesk.Revit.UI
     /// <summary>A document shown in the UI: its selection, active view and interactive placement.</summary>
     public class UIDocument
     {
-        private readonly Queue<IList<Transform>> placements = new Queue<IList<Transform>>();
-
         public UIDocument(Document document)
         {
             Document = document ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(document));
@@ -300,10 +236,8 @@ namespace Autodesk.Revit.UI
         }
 
         /// <summary>
-        /// Lets the "user" place instances of the symbol: the host's next queued placement session (see
-        /// EnqueuePlacement) is placed, each instance as its own undo step, and then placement ends the way a user
-        /// ends it, with Esc: OperationCanceledException. No session queued: nothing is placed and it throws
-        /// at once. Must be called with no transaction open.
+        /// Lets the user place instances of the symbol. No user here: placement ends at once the way a user ends
+        /// it, with Esc (OperationCanceledException), and nothing is placed. Must be called with no transaction open.
         /// </summary>
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
         {
@@ -319,33 +253,8 @@ namespace Autodesk.Revit.UI
             {
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("Placement cannot start while a transaction is open.");
             }
-            if (placements.Count > 0)
-            {
-                IList<Transform> session = placements.Dequeue();
-                Document.RunAsHost(() => familySymbol.SetActiveInternal(true));
-                foreach (Transform transform in session)
-                {
-                    Document.PlaceInstance(familySymbol, transform);
-                    Document.RecordUndo("Place " + familySymbol.Name);
-                }
-            }
             throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user ended the placement.");
         }
-
-        #region Stand-in host side (not Revit API)
-
-        /// <summary>Stand-in host side: the instances the user will place at the next PromptForFamilyInstancePlacement.</summary>
-        public void EnqueuePlacement(params Transform[] transforms)
-        {
-            placements.Enqueue(transforms.ToList());
-        }
-
-        public void EnqueuePlacement(params XYZ[] points)
-        {
-            placements.Enqueue(points.Select(Transform.CreateTranslation).ToList());
-        }
-
-        #endregion
     }
 
     /// <summary>
@@ -360,7 +269,10 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in host side: a start-up context on the session; it also gives UIFramework a fresh ribbon.</summary>
         public UIControlledApplication(UIApplication application)
         {
-            UIApplication = application ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(application));
+            if (application == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(application));
+            }
             UIFramework.RevitRibbonControl.ResetRibbonControl();
         }
 
@@ -376,7 +288,7 @@ namespace Autodesk.Revit.UI
             }
             tabNames.Add(tabName);
             panelsByTab[tabName] = new List<RibbonPanel>();
-            UIFramework.RevitRibbonControl.RibbonControl.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = tabName, Title = tabName });
+            UIFramework.RevitRibbonControl.RibbonControl.Tabs.Add(new Autodesk.Windows.RibbonTab { Title = tabName });
         }
 
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
@@ -413,9 +325,6 @@ namespace Autodesk.Revit.UI
         }
 
         #region Stand-in host side (not Revit API)
-
-        /// <summary>Stand-in host side: the session this start-up context belongs to.</summary>
-        public UIApplication UIApplication { get; }
 
         /// <summary>Stand-in host side: add-in tabs created, in order.</summary>
         public IReadOnlyList<string> RibbonTabNames => tabNames;
@@ -465,78 +374,33 @@ namespace Autodesk.Revit.UI
     {
         AddIns,
         Analyze,
-        Annotate,
-        Architecture,
-        Collaborate,
-        Insert,
-        Manage,
-        Massing,
-        Modify,
-        Structure,
-        Systems,
-        View,
     }
 
     internal static class TabTitles
     {
         public static string Of(Tab tab)
         {
-            switch (tab)
-            {
-                case Tab.AddIns:
-                    return "Add-Ins";
-                case Tab.Massing:
-                    return "Massing & Site";
-                default:
-                    return tab.ToString();
-            }
+            return tab == Tab.AddIns ? "Add-Ins" : tab.ToString();
         }
     }
 
     public enum TaskDialogResult
     {
-        None,
-        Ok,
-        Cancel,
-        Retry,
-        Yes,
-        No,
         Close,
     }
 
-    /// <summary>A message dialog. Stand-in: Show() records the dialog (ShownDialogs) and returns Close.</summary>
+    /// <summary>A message dialog. Stand-in: no user reads it; Show() returns Close.</summary>
     public class TaskDialog
     {
-        private static readonly List<TaskDialog> Shown = new List<TaskDialog>();
-
         public TaskDialog(string title)
         {
-            Title = title;
         }
-
-        public string Title { get; }
 
         public string MainContent { get; set; }
 
         public TaskDialogResult Show()
         {
-            lock (Shown)
-            {
-                Shown.Add(this);
-            }
             return TaskDialogResult.Close;
-        }
-
-        /// <summary>Stand-in host side: dialogs shown so far.</summary>
-        public static IReadOnlyList<TaskDialog> ShownDialogs
-        {
-            get
-            {
-                lock (Shown)
-                {
-                    return Shown.ToList();
-                }
-            }
         }
     }
 }

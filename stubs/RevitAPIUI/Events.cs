@@ -18,28 +18,16 @@ namespace Autodesk.Revit.UI.Events
 
     public class ComboBoxCurrentChangedEventArgs : RibbonItemEventArgs
     {
-        internal ComboBoxCurrentChangedEventArgs(ComboBoxMember oldValue, ComboBoxMember newValue)
+        internal ComboBoxCurrentChangedEventArgs()
         {
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        public ComboBoxMember OldValue { get; }
-
-        public ComboBoxMember NewValue { get; }
     }
 
     public class ComboBoxDropDownOpenedEventArgs : RibbonItemEventArgs
     {
-        internal ComboBoxDropDownOpenedEventArgs()
-        {
-        }
     }
 
     public class ComboBoxDropDownClosedEventArgs : RibbonItemEventArgs
     {
-        internal ComboBoxDropDownClosedEventArgs()
-        {
-        }
     }
 }

@@ -8,17 +8,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Media;
-using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
     public enum ContextualHelpType
     {
-        None,
         Url,
-        ContextId,
-        ChmFile,
     }
 
     public class ContextualHelp
@@ -85,13 +81,11 @@ namespace Autodesk.Revit.UI
 
         public ImageSource Image
         {
-            get => (ImageSource)ImageObject;
             set => ImageObject = value;
         }
 
         public ImageSource LargeImage
         {
-            get => (ImageSource)LargeImageObject;
             set => LargeImageObject = value;
         }
 
@@ -210,13 +204,11 @@ namespace Autodesk.Revit.UI
 
         public ImageSource Image
         {
-            get => (ImageSource)ImageObject;
             set => ImageObject = value;
         }
 
         public ImageSource LargeImage
         {
-            get => (ImageSource)LargeImageObject;
             set => LargeImageObject = value;
         }
 
@@ -252,24 +244,6 @@ namespace Autodesk.Revit.UI
         {
             return base.Describe() + " class=" + ClassName + " assembly=" + AssemblyName;
         }
-
-        /// <summary>
-        /// Stand-in host side: what Revit does when the button is pressed — loads AssemblyName, creates ClassName
-        /// (an IExternalCommand) and runs its Execute with the session's command data.
-        /// </summary>
-        public Result Click(UIApplication application, out string message)
-        {
-            System.Reflection.Assembly assembly = System.Reflection.Assembly.LoadFrom(AssemblyName);
-            Type type = assembly.GetType(ClassName, true);
-            IExternalCommand command = (IExternalCommand)Activator.CreateInstance(type);
-            message = string.Empty;
-            return command.Execute(new ExternalCommandData(application), ref message, new ElementSet());
-        }
-
-        public Result Click(UIApplication application)
-        {
-            return Click(application, out _);
-        }
     }
 
     public class PulldownButton : RibbonButton
@@ -294,11 +268,6 @@ namespace Autodesk.Revit.UI
             PushButton button = new PushButton(buttonData);
             items.Add(button);
             return button;
-        }
-
-        public IList<PushButton> GetItems()
-        {
-            return items.ToList();
         }
 
         public override string Describe()
@@ -335,11 +304,13 @@ namespace Autodesk.Revit.UI
         public string GroupName { get; }
     }
 
-    /// <summary>Drop-down list; the first member added becomes Current (raising CurrentChanged).</summary>
+    /// <summary>
+    /// Drop-down list; the first member added becomes the current one (raising CurrentChanged). No user opens
+    /// the drop-down here, so DropDownOpened and DropDownClosed are never raised.
+    /// </summary>
     public class ComboBox : RibbonItem
     {
         private readonly List<ComboBoxMember> members = new List<ComboBoxMember>();
-        private ComboBoxMember current;
 
         internal ComboBox(ComboBoxData data)
             : base(data, RibbonItemType.ComboBox)
@@ -348,27 +319,16 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<ComboBoxCurrentChangedEventArgs> CurrentChanged;
 
-        public event EventHandler<ComboBoxDropDownOpenedEventArgs> DropDownOpened;
-
-        public event EventHandler<ComboBoxDropDownClosedEventArgs> DropDownClosed;
-
-        public ComboBoxMember Current
+        public event EventHandler<ComboBoxDropDownOpenedEventArgs> DropDownOpened
         {
-            get => current;
-            set
-            {
-                if (value != null && !members.Contains(value))
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentException("The member is not in this combo box.", nameof(value));
-                }
-                if (ReferenceEquals(value, current))
-                {
-                    return;
-                }
-                ComboBoxMember old = current;
-                current = value;
-                CurrentChanged?.Invoke(this, new ComboBoxCurrentChangedEventArgs(old, value));
-            }
+            add { }
+            remove { }
+        }
+
+        public event EventHandler<ComboBoxDropDownClosedEventArgs> DropDownClosed
+        {
+            add { }
+            remove { }
         }
 
         public ComboBoxMember AddItem(ComboBoxMemberData memberData)
@@ -383,16 +343,11 @@ namespace Autodesk.Revit.UI
             }
             ComboBoxMember member = new ComboBoxMember(memberData);
             members.Add(member);
-            if (current == null)
+            if (members.Count == 1)
             {
-                Current = member;
+                CurrentChanged?.Invoke(this, new ComboBoxCurrentChangedEventArgs());
             }
             return member;
-        }
-
-        public IList<ComboBoxMember> GetItems()
-        {
-            return members.ToList();
         }
 
         public override string Describe()
@@ -408,18 +363,11 @@ namespace Autodesk.Revit.UI
             }
             return text.ToString();
         }
-
-        /// <summary>Stand-in host side: the user opens and closes the drop-down.</summary>
-        public void OpenAndCloseDropDown()
-        {
-            DropDownOpened?.Invoke(this, new ComboBoxDropDownOpenedEventArgs());
-            DropDownClosed?.Invoke(this, new ComboBoxDropDownClosedEventArgs());
-        }
     }
 
     /// <summary>
     /// A ribbon panel. Item names are unique per panel; AddSlideOut may be called once. Stand-in host side:
-    /// Entries lists what was added in order (items, stacks, separators, the slide-out).
+    /// Describe lists what was added in order (items, stacks, separators, the slide-out).
     /// </summary>
     public class RibbonPanel
     {
@@ -473,8 +421,6 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Stand-in host side: the tab the panel is on.</summary>
         public string TabName { get; }
-
-        public IReadOnlyList<RibbonPanelEntry> Entries => entries;
 
         public string Describe(string indent = "")
         {
@@ -552,14 +498,13 @@ namespace Autodesk.Revit.UI
                     throw new Autodesk.Revit.Exceptions.ArgumentException("This kind of item cannot be added to a panel.", nameof(data));
             }
             mirror.Id = string.Join("%", "CustomCtrl_", "CustomCtrl_", TabName, Name, data.Name);
-            mirror.Text = item.ItemText;
             item.Mirror = mirror;
             UIFramework.RevitRibbonControl.RibbonControl.RegisterItem(mirror);
             return item;
         }
     }
 
-    public enum RibbonPanelEntryKind
+    internal enum RibbonPanelEntryKind
     {
         Item,
         Stack,
@@ -567,8 +512,8 @@ namespace Autodesk.Revit.UI
         SlideOut,
     }
 
-    /// <summary>Stand-in host side: one thing added to a panel.</summary>
-    public class RibbonPanelEntry
+    /// <summary>One thing added to a panel.</summary>
+    internal class RibbonPanelEntry
     {
         internal RibbonPanelEntry(RibbonPanelEntryKind kind, IList<RibbonItem> items)
         {

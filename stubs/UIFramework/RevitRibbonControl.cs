@@ -20,7 +20,7 @@ namespace UIFramework
         {
             foreach (string title in SystemTabTitles)
             {
-                Tabs.Add(new RibbonTab { Id = title, Title = title });
+                Tabs.Add(new RibbonTab { Title = title });
             }
         }
 

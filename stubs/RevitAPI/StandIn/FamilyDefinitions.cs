@@ -11,7 +11,7 @@ namespace Autodesk.Revit.StandIn
 {
     /// <summary>
     /// Host side: a family "file". Instance parameters are family-wide; each symbol (type) has its own type
-    /// parameters, connector templates, nested sub-components and optional local extents.
+    /// parameters and connector templates.
     /// </summary>
     public class FamilyDefinition
     {
@@ -24,7 +24,7 @@ namespace Autodesk.Revit.StandIn
         /// <summary>Family name used by Document.AddFamily; LoadFamily names the family after the file, as Revit does.</summary>
         public string Name { get; set; }
 
-        public BuiltInCategory Category { get; set; }
+        public BuiltInCategory Category { get; }
 
         /// <summary>Value of the family's FAMILY_ALWAYS_VERTICAL parameter in a family document.</summary>
         public bool AlwaysVertical { get; set; }
@@ -46,12 +46,7 @@ namespace Autodesk.Revit.StandIn
             return symbol;
         }
 
-        public FamilySymbolDefinition GetSymbol(string symbolName)
-        {
-            return Symbols.FirstOrDefault(s => s.Name == symbolName);
-        }
-
-        /// <summary>Deep copy (parameters, symbols and templates; nested family definitions are shared).</summary>
+        /// <summary>Deep copy (parameters, symbols and templates).</summary>
         public FamilyDefinition Clone()
         {
             FamilyDefinition copy = new FamilyDefinition(Name, Category) { AlwaysVertical = AlwaysVertical };
@@ -75,43 +70,24 @@ namespace Autodesk.Revit.StandIn
 
         public List<ConnectorTemplate> Connectors { get; } = new List<ConnectorTemplate>();
 
-        public List<SubComponentTemplate> SubComponents { get; } = new List<SubComponentTemplate>();
-
-        /// <summary>Local box used for BoundingBoxIntersectsFilter; when null the box of the origin and the connector origins is used.</summary>
-        public XYZ ExtentsMin { get; set; }
-
-        public XYZ ExtentsMax { get; set; }
-
         public FamilySymbolDefinition AddTypeParameter(ParameterTemplate parameter)
         {
             TypeParameters.Add(parameter);
             return this;
         }
 
-        public FamilySymbolDefinition AddConnector(ConnectorTemplate connector)
+        /// <summary>Connector with Id, local origin, local outward direction and description.</summary>
+        public FamilySymbolDefinition AddConnector(int id, XYZ origin, XYZ direction, string description = null)
         {
-            Connectors.Add(connector);
-            return this;
-        }
-
-        /// <summary>Shortcut: connector with Id, local origin, local outward direction and description.</summary>
-        public FamilySymbolDefinition AddConnector(int id, XYZ origin, XYZ direction, string description = null, ConnectorType connectorType = ConnectorType.End)
-        {
-            return AddConnector(new ConnectorTemplate(id, origin, direction) { Description = description ?? id.ToString(System.Globalization.CultureInfo.InvariantCulture), ConnectorType = connectorType });
-        }
-
-        public FamilySymbolDefinition AddSubComponent(SubComponentTemplate subComponent)
-        {
-            SubComponents.Add(subComponent);
+            Connectors.Add(new ConnectorTemplate(id, origin, direction) { Description = description ?? id.ToString(System.Globalization.CultureInfo.InvariantCulture) });
             return this;
         }
 
         public FamilySymbolDefinition Clone()
         {
-            FamilySymbolDefinition copy = new FamilySymbolDefinition(Name) { ExtentsMin = ExtentsMin, ExtentsMax = ExtentsMax };
+            FamilySymbolDefinition copy = new FamilySymbolDefinition(Name);
             copy.TypeParameters.AddRange(TypeParameters.Select(p => p.Clone()));
             copy.Connectors.AddRange(Connectors);
-            copy.SubComponents.AddRange(SubComponents);
             return copy;
         }
     }
@@ -143,8 +119,6 @@ namespace Autodesk.Revit.StandIn
 
         public string Formula { get; set; }
 
-        public bool IsReadOnly { get; set; }
-
         public static ParameterTemplate Shared(Guid guid, string name, StorageType storageType, object value = null)
         {
             return new ParameterTemplate(guid, BuiltInParameter.INVALID, name, storageType, value);
@@ -157,7 +131,7 @@ namespace Autodesk.Revit.StandIn
 
         public ParameterTemplate Clone()
         {
-            return new ParameterTemplate(Guid, BuiltInParameter, Name, StorageType, Value) { Formula = Formula, IsReadOnly = IsReadOnly };
+            return new ParameterTemplate(Guid, BuiltInParameter, Name, StorageType, Value) { Formula = Formula };
         }
 
         internal bool SameKeyAs(ParameterTemplate other)
@@ -168,8 +142,8 @@ namespace Autodesk.Revit.StandIn
         internal Parameter CreateOn(Element element)
         {
             Parameter parameter = Guid.HasValue
-                ? Parameter.CreateShared(element, Guid.Value, Name, StorageType, IsReadOnly, ParameterOrigin.Family)
-                : Parameter.CreateBuiltIn(element, BuiltInParameter, StorageType, IsReadOnly, ParameterOrigin.Family);
+                ? Parameter.CreateShared(element, Guid.Value, Name, StorageType, ParameterOrigin.Family)
+                : Parameter.CreateBuiltIn(element, BuiltInParameter, StorageType, ParameterOrigin.Family);
             parameter.RawValue = Parameter.Coerce(StorageType, Value);
             return parameter;
         }
@@ -177,7 +151,7 @@ namespace Autodesk.Revit.StandIn
 
     /// <summary>
     /// Host side: a connector of a family type, in family (local) coordinates. Direction is the outward
-    /// BasisZ; BasisX is optional (a perpendicular is chosen when null).
+    /// BasisZ; BasisX is some perpendicular.
     /// </summary>
     public class ConnectorTemplate
     {
@@ -194,44 +168,16 @@ namespace Autodesk.Revit.StandIn
 
         public XYZ Direction { get; }
 
-        public XYZ BasisX { get; set; }
-
         public string Description { get; set; } = string.Empty;
-
-        public ConnectorType ConnectorType { get; set; } = ConnectorType.End;
-
-        public Domain Domain { get; set; } = Domain.DomainCableTrayConduit;
-
-        public bool Utility { get; set; }
-
-        /// <summary>Id of the connector of the same type this one is linked to (MEPConnectorInfo.LinkedConnector).</summary>
-        public int? LinkedConnectorId { get; set; }
 
         /// <summary>Local frame: origin, BasisX, BasisY = Z x X, BasisZ = Direction.</summary>
         internal Transform LocalFrame()
         {
             XYZ z = Direction;
-            XYZ x = BasisX != null ? (BasisX - z * BasisX.DotProduct(z)).Normalize() : z.AnyPerpendicular();
+            XYZ x = z.AnyPerpendicular();
             XYZ y = z.CrossProduct(x).Normalize();
             return new Transform(Origin, x, y, z);
         }
-    }
-
-    /// <summary>Host side: a shared nested family placed inside a type, at a local transform.</summary>
-    public class SubComponentTemplate
-    {
-        public SubComponentTemplate(FamilyDefinition family, string symbolName, Transform localTransform)
-        {
-            Family = family;
-            SymbolName = symbolName;
-            LocalTransform = localTransform ?? Transform.Identity;
-        }
-
-        public FamilyDefinition Family { get; }
-
-        public string SymbolName { get; }
-
-        public Transform LocalTransform { get; }
     }
 
     /// <summary>
