@@ -75,6 +75,12 @@ namespace Autodesk.Revit.DB
     /// <summary>Result of a pick (the stand-in's picks never return one, see Selection).</summary>
     public class Reference
     {
+        internal Reference(ElementId elementId, XYZ globalPoint)
+        {
+            ElementId = elementId;
+            GlobalPoint = globalPoint;
+        }
+
         public ElementId ElementId { get; }
 
         public XYZ GlobalPoint { get; }

@@ -115,6 +115,22 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void FittingPickRefusesTraysAndEscCancels()
+        {
+            var docs = Docs.Open();
+            var part = Fitting(docs.Doc, BusbarType.Straight, At0, -X, X);
+            var level = new FilteredElementCollector(docs.Doc).OfClass(typeof(Level)).ToElements()[0].Id;
+            var tray = CableTray.Create(docs.Doc, docs.Doc.AddCableTrayType("T").Id, XYZ.Zero, X, level);
+            docs.Selection.EnqueuePick(tray.Id);
+            docs.Selection.EnqueuePick(part.Id);
+
+            Assert.Equal(State.Run, new SelectFittingElement(docs, "").Set(out var picked).State);
+            Assert.Same(part, picked);
+            Assert.Equal(State.Cancel, new SelectFittingElement(docs, "").Set(out picked).State);
+            Assert.Null(picked);
+        }
+
+        [Fact]
         public void UnitIsChosenByBusbarTypeAndReportsItsEnds()
         {
             var doc = Docs.Open().Doc;
