@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Zenvavan.Meltaria.Tools.Busbar.View;
 using Zenvavan.Meltaria.Tools.Busbar.ViewModel;
 using Zenvavan.Meltaria.Tools.Model;
-using Zenvavan.Service;
+using Zenvavan.Meltaria.Tools.Cmd;
 using static Zenvavan.CachedDocs;
 
 namespace Zenvavan.Meltaria.Tools.Busbar
@@ -20,7 +20,11 @@ namespace Zenvavan.Meltaria.Tools.Busbar
             {
                 // The view model asks for the document and the stored lines while it is created.
                 Messenger.Default.Register<Action<Documents>>(this, a => a(docs));
-                Messenger.Default.Register<Action<List<BusbarLine>>>(this, a => a(docs.Doc.GetData<List<BusbarLine>>(BusbarLine.Guid)));
+                Messenger.Default.Register<Action<List<BusbarLine>>>(this, a =>
+                {
+                    new GetBusBarData(docs.Doc, BusbarLine.Guid).Set(out var lines);
+                    a(lines);
+                });
                 var vm = new Vm_BodyTools();
                 Messenger.Default.Unregister(this);
 
