@@ -112,6 +112,8 @@ namespace Meltaria.Tests
             Run(new AddDockingMonoblockRecurcive(doc, cross));
 
             Assert.Equal(new[] { 1, 1, 1, 1 }, Flags(cross));
+            // One block a joint: the arms do not show one at their joint with the cross.
+            Assert.All(arms, arm => Assert.Equal(0, Flags(arm)[0]));
             Assert.Equal(0, Flags(arms[0])[1]);
 
             Run(new RemoveDockingMonoblockRecurcive(doc, cross));

@@ -74,6 +74,18 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void CreateCableTrayRunsUpAVerticalRunWithTheGivenWidth()
+        {
+            var docs = Docs.Open();
+            var type = docs.Doc.AddCableTrayType("Meltaria");
+
+            var status = new CreateCableTray(docs, type, Util.MmToFoot(300), 0, XYZ.Zero, new XYZ(0, 0, 10)).Set(out var tray);
+
+            Assert.Equal(Zenvavan.Operation.Utility.State.Run, status.State);
+            Assert.Equal(Util.MmToFoot(300), tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).AsDouble(), 9);
+        }
+
+        [Fact]
         public void OrderStraightBusbarFlipsTheNeutralFlag()
         {
             var docs = Docs.Open();

@@ -60,6 +60,26 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void ClearModelDeletesOnlyUnconnectedTraysAtOffsetZero()
+        {
+            var doc = Docs.Open().Doc;
+            var type = doc.AddCableTrayType("T");
+            var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).ToElementIds().First();
+            CableTray Tray(double y, double x0, double x1) => CableTray.Create(doc, type.Id, new XYZ(x0, y, 0), new XYZ(x1, y, 0), level);
+            var loose = Tray(0, 0, 5);
+            var connected = Tray(5, 0, 5);
+            Util.GetConnectors(connected)[1].ConnectTo(Util.GetConnectors(Tray(5, 5, 10))[0]);
+            var high = Tray(10, 0, 5);
+            high.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(Util.MmToFoot(3000));
+
+            new ClearModel(doc).Set();
+
+            Assert.Null(doc.GetElement(loose.Id));
+            Assert.NotNull(doc.GetElement(connected.Id));
+            Assert.NotNull(doc.GetElement(high.Id));
+        }
+
+        [Fact]
         public void CheckNormalAcceptsOnlyFittingsWhoseSidesLineUp()
         {
             var doc = Docs.Open().Doc;

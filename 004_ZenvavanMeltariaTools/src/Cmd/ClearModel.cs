@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
 using Zenvavan.Operation;
 using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
@@ -21,7 +22,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
         public Status Set()
         {
             // Offset below 0.011 feet, about 3.4 mm, counts as lying at offset zero.
-            var emp = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_CableTray).Where(e => e.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble() < 0.011)
+            var emp = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_CableTray).OfClass(typeof(CableTray)).Where(e => e.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble() < 0.011)
                .Where(e =>
                {
                    // Trays without connectors are kept.

@@ -46,9 +46,8 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Cmd
         /// </returns>
         public Status Set()
         {
-            // The visited list begins empty, so the starting busbar is not in it and can be
-            // reached again from a neighbour.
-            List<Element> cabels = new List<Element>();
+            // The visited list begins with the starting busbar, so the walk does not come back to it.
+            List<Element> cabels = new List<Element> { straight };
             GetCablesRecurcive(straight, ref cabels);
             // The walk's result is not checked; Run is always returned.
             return Status.Run();

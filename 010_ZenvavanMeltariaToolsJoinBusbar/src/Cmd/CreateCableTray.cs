@@ -33,9 +33,13 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar.Cmd
         {
             Element level = new FilteredElementCollector(docs.Doc).OfClass(typeof(Level)).ToElements().First();
             var con = CableTray.Create(docs.Doc, conduitType.Id, start, end, level.Id);
-            // Offset is applied right after creation; the caller then overrides it with the real
-            // start height.
-            con.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(offset);
+            // Offset is applied right after creation where the tray allows it (a vertical tray's
+            // is read-only); the caller then overrides it with the real start height.
+            var par = con.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM);
+            if (par != null && !par.IsReadOnly)
+            {
+                par.Set(offset);
+            }
             con.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).Set(width);
             // The height parameter receives the width value, so the new tray is always square in
             // section.
