@@ -72,7 +72,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>Result of a pick (the stand-in's picks never return one, see Selection).</summary>
+    /// <summary>Result of a pick: the element and point the host queued, see Selection.</summary>
     public class Reference
     {
         internal Reference(ElementId elementId, XYZ globalPoint)
