@@ -135,5 +135,17 @@ namespace Meltaria.Tests
             Assert.True(end.Direction.IsAlmostEqualTo(-XYZ.BasisX), end.Direction.ToString());
             Assert.True(start.X.IsAlmostEqualTo(XYZ.BasisY));
         }
+
+        [Fact]
+        public void CrossDirectionRunsFromItsOriginToTheConnector()
+        {
+            var cross = doc.PlaceInstance(Kind((int)BusbarType.XHorisontal, new XYZ(-1, 0, 0), new XYZ(1, 0, 0),
+                new XYZ(0, -1, 0), new XYZ(0, 1, 0)), new XYZ(5, 5, 0));
+
+            var arm = new VectorUpDirection(cross, Util.GetConnectors(cross).Single(c => c.Description == "4"));
+
+            Assert.True(arm.Direction.IsAlmostEqualTo(XYZ.BasisY), arm.Direction?.ToString());
+            Assert.True(arm.X.IsAlmostEqualTo(XYZ.BasisX));
+        }
     }
 }

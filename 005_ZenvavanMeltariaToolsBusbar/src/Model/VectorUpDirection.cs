@@ -38,7 +38,6 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Model
 
         public XYZ Direction
         {
-            // When the type code is not handled, _Vector is null and reading this throws.
             get => direction ?? (direction = _Vector.Direction);
             private set => direction = value;
         }
@@ -54,8 +53,8 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Model
 
         VectorUpDirection GetVecotr()
         {
-            // Every type code below 200 takes the plain path: from the family origin to the
-            // connector.
+            // Every type code below 200, and every code not listed below, takes the plain path:
+            // from the family origin to the connector.
             if ((int)busbarType < 200)
             {
                 return new VectorUpDirection()
@@ -81,6 +80,7 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Model
                 case BusbarType._563:
                 case BusbarType._571:
                 case BusbarType._573:
+                default:
                     return new VectorUpDirection()
                     {
                         Direction = connector.Origin - transform.Origin,
@@ -163,9 +163,6 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Model
                         up = transform.BasisX
                     };
                 }
-                // Codes not listed here give no vectors at all.
-                default:
-                    return null;
             }
         }
     }
