@@ -122,6 +122,21 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void DockingWalkFromTheOtherSectionMovesTheBlockOfTheJointToItsSide()
+        {
+            var straight = Kind(110, new XYZ(-1, 0, 0), new XYZ(1, 0, 0));
+            var first = doc.PlaceInstance(straight, XYZ.Zero);
+            var second = doc.PlaceInstance(straight, new XYZ(2, 0, 0));
+            Join(first, 2, second, 1);
+
+            Run(new AddDockingMonoblockRecurcive(doc, first));
+            Run(new AddDockingMonoblockRecurcive(doc, second));
+
+            Assert.Equal(1, Flags(second)[0]);
+            Assert.Equal(0, Flags(first)[1]);
+        }
+
+        [Fact]
         public void BendDirectionRunsFromItsOriginToTheConnectorAndUpIsItsBasisX()
         {
             var bend = doc.PlaceInstance(Kind((int)BusbarType.AngleHorisontal, new XYZ(-1, 0, 0), new XYZ(0, 1, 0)),

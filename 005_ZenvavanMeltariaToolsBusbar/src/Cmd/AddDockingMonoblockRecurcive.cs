@@ -75,6 +75,12 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Cmd
                         curves.Add(next);
                         GetCablesRecurcive(next, ref curves);
                     }
+                    else if (!cn.Utility)
+                    {
+                        // The walk came here from that neighbour, whose side holds the block at
+                        // this joint, so this side's block is hidden.
+                        SetVisibleDocking(cn, current, 0);
+                    }
                 }
                 else
                 {
