@@ -224,8 +224,10 @@ namespace Zenvavan.Meltaria.Tools.BusbarSet.ViewModel
                     if (string.IsNullOrEmpty(lineName) == false)
                     {
                         BusbarLine busbarLine;
-                        pool.RunOperation(new GetBusbarLine(docs.Doc, lineName), out busbarLine)
-                            .RunOperation(new SetParametersToBusbar(fi, busbarLine));
+                        pool.RunOperation(new GetBusbarLine(docs.Doc, lineName), out busbarLine);
+                        // A name with no stored line gives no parameters to copy.
+                        if (busbarLine != null)
+                            pool.RunOperation(new SetParametersToBusbar(fi, busbarLine));
                     }
 
                     FamilyInstance fiRes = null;
@@ -260,6 +262,8 @@ namespace Zenvavan.Meltaria.Tools.BusbarSet.ViewModel
             {
                 BusbarLine busbarLine1;
                 pool.RunOperation(new GetBusbarLine(docs.Doc, lineName), out busbarLine1);
+                // A name with no stored line gives no parameters, as in IsInfoFromFitting.
+                if (busbarLine1 == null) return null;
                 fi.get_Parameter(M_ParameterSet.LineName.Guid).Set(busbarLine1.LineName);
                 fi.get_Parameter(M_ParameterSet.CastBusbar.Guid)
                             ?.Set(busbarLine1.SerialType == SerialType.Cast ? 1 : 0);
