@@ -38,10 +38,16 @@ namespace Zenvavan.Meltaria.Tools.Busbar.Cmd
             // The start piece is seeded into the visited list so the walk never comes back to it
             // through a neighbour.
             List<Element> curves = new List<Element>() { straight };
-            GetCablesRecurcive(straight, ref curves);
-            // The operator is disposed once, after the whole walk, so every operation run during
-            // recursion shares it.
-            pool.Dispose();
+            // The operator is disposed once, after the whole walk (also when it throws), so every
+            // operation run during recursion shares it.
+            try
+            {
+                GetCablesRecurcive(straight, ref curves);
+            }
+            finally
+            {
+                pool.Dispose();
+            }
             return Status.Run();
         }
 
