@@ -169,7 +169,7 @@ namespace Zenvavan.Service
         public static bool EditData<T>(this Element e, T obj, Guid schemaGUID)
         {
             Schema sch = Schema.Lookup(schemaGUID);
-            return _EditObject<T>(obj, sch, e);
+            return sch != null && _EditObject<T>(obj, sch, e);
         }
 
 
@@ -190,7 +190,7 @@ namespace Zenvavan.Service
             // This loop repeats _GetStorage; only the first matching storage is edited.
             foreach (DataStorage item in new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).Cast<DataStorage>())
             {
-                if (item.GetEntity(sch).IsValid())
+                if (sch != null && item.GetEntity(sch).IsValid())
                 {
                     data = item;
                     break;
@@ -217,9 +217,8 @@ namespace Zenvavan.Service
         public static bool DeleteData(this Element e, Guid schemaGUID)
         {
             Schema sch = Schema.Lookup(schemaGUID);
-            // GetEntity is called with the looked-up schema; a guid with no loaded schema gives a
-            // null schema here.
-            Entity ent = e.GetEntity(sch);
+            // A guid with no loaded schema gives a null schema here, which reports false.
+            Entity ent = sch == null ? null : e.GetEntity(sch);
             if (ent != null && ent.IsValid())
             {
                 e.DeleteEntity(sch);
@@ -241,7 +240,7 @@ namespace Zenvavan.Service
         public static bool DeleteData(this Document doc, Guid schemaGUID)
         {
             Schema sch = Schema.Lookup(schemaGUID);
-            Element data = _GetStorage(doc, sch);
+            Element data = sch == null ? null : _GetStorage(doc, sch);
             if (data == null)
             {
                 return false;
@@ -273,23 +272,28 @@ namespace Zenvavan.Service
             // A null obj stores nothing and returns Guid.Empty.
             if (obj != null)
             {
-                // A new SchemaBuilder is made on every call, so reusing a guid whose schema
-                // already exists relies on Revit accepting the same guid again.
-                SchemaBuilder sb = new SchemaBuilder(guid);
-                string Ustr = guid.ToString("N");                   //去掉guid自带的-
-                // The schema name must start with a letter, hence the prefix; "N" format removes
-                // hyphens, which are not allowed in schema names.
-                sb.SetSchemaName("ID" + Ustr);                      //单个拓展域名称 拓展域名称只能以英文字母开头
-                // Every schema stores the whole object as one JSON string in this single field,
-                // which _EditObject and _GetObject also read and write.
-                sb.AddSimpleField(SingleStringFiledName, typeof(string));  //单个字符串作为键
+                // A schema already registered under this guid is reused; Revit refuses to build
+                // a second one with the same guid.
+                Schema schema = Schema.Lookup(guid);
+                if (schema == null)
+                {
+                    SchemaBuilder sb = new SchemaBuilder(guid);
+                    string Ustr = guid.ToString("N");                   //去掉guid自带的-
+                    // The schema name must start with a letter, hence the prefix; "N" format removes
+                    // hyphens, which are not allowed in schema names.
+                    sb.SetSchemaName("ID" + Ustr);                      //单个拓展域名称 拓展域名称只能以英文字母开头
+                    // Every schema stores the whole object as one JSON string in this single field,
+                    // which _EditObject and _GetObject also read and write.
+                    sb.AddSimpleField(SingleStringFiledName, typeof(string));  //单个字符串作为键
+                    schema = sb.Finish();
+                }
 
                 var dataInfoOfT = new DataContractJsonSerializer(typeof(T));
                 using (MemoryStream ms = new MemoryStream())
                 {
                     dataInfoOfT.WriteObject(ms, obj);
                     string json = Encoding.UTF8.GetString(ms.ToArray());
-                    Entity entity = new Entity(sb.Finish());
+                    Entity entity = new Entity(schema);
                     entity.Set<string>(SingleStringFiledName, json);
                     e.SetEntity(entity);
                 }

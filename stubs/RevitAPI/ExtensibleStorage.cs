@@ -8,8 +8,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     /// <summary>
     /// A registered schema. The registry is process-wide, like Revit's: Schema.Lookup finds what
-    /// SchemaBuilder.Finish registered. Finish with a GUID that is already registered returns the registered
-    /// schema (the add-in builds the same schema again on every write).
+    /// SchemaBuilder.Finish registered. As in Revit, a SchemaBuilder refuses a GUID that is already registered.
     /// </summary>
     public class Schema
     {
@@ -97,6 +96,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             if (guid == Guid.Empty)
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The schema GUID must not be empty.", nameof(guid));
+            }
+            if (Schema.Lookup(guid) != null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A schema with this GUID already exists.", nameof(guid));
             }
             this.guid = guid;
         }

@@ -39,6 +39,20 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void EditAndDeleteReportFalseForAGuidWithNoLoadedSchema()
+        {
+            var doc = Docs.Open().Doc;
+            doc.SetData(new List<Item> { new Item { Name = "L1" } }, System.Guid.NewGuid());
+            var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).ToElements()[0];
+            var unknown = System.Guid.NewGuid();
+
+            Assert.False(level.EditData(new List<Item>(), unknown));
+            Assert.False(level.DeleteData(unknown));
+            Assert.False(doc.EditData(new List<Item>(), unknown));
+            Assert.False(doc.DeleteData(unknown));
+        }
+
+        [Fact]
         public void RunExtRunsTheCallbackOnlyWhenTheHostRunsTheEventWithAnOpenDocument()
         {
             ExternalEvent.ClearPending();
