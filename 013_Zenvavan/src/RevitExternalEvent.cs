@@ -11,7 +11,8 @@ namespace Zenvavan
         public static ExternalEvent ExEvent { get; set; }
 
         /// <summary>
-        /// This is a single shared slot. It is set by RunExt and cleared after each run.
+        /// This is a single shared slot. It is set by RunExt and cleared after each run, unless the
+        /// run queued a new task.
         /// </summary>
         protected internal static Action<CachedDocs.Documents> ExAction { get; set; } = null;
 
@@ -23,13 +24,15 @@ namespace Zenvavan
                 if (ExAction != null)
                 {
                     var cd = new CachedDocs.Documents(app);
+                    var action = ExAction;
 
                     // With no open document the task is skipped, yet it is still discarded below
                     // rather than kept for a later run.
                     if (cd.Doc != null)
-                        ExAction(cd);
+                        action(cd);
 
-                    ExAction = null;
+                    if (ExAction == action)
+                        ExAction = null;
                 }
             }
             catch (Exception ex)

@@ -39,6 +39,9 @@ namespace Zenvavan.RevitRibbonUtility
 
 		public StackedItem CreateSplitButton(Action<PushButtonsList> action)
 		{
+			if (this.Buttons.Count == 3)
+				throw new InvalidOperationException("You cannot create more than three items in the StackedItem");
+
 			if (action != null)
 			{
 				var data = new PushButtonsList(this._panel);
@@ -54,6 +57,9 @@ namespace Zenvavan.RevitRibbonUtility
 
 		public StackedItem CreateComboBox(Action<ComboBoxItem> action)
 		{
+			if (this.Buttons.Count == 3)
+				throw new InvalidOperationException("You cannot create more than three items in the StackedItem");
+
 			if (action != null)
 			{
 				var data = new ComboBoxItem(this._panel);

@@ -10,8 +10,8 @@ namespace Zenvavan.Service
         }
         public static string[,] GetDataMatrix(string path, int sheetIndex, int rowCount, int columnCount)
         {
-            // Cells for rows that do not exist in the sheet, or rows beyond what is read before an
-            // exception, stay null rather than empty.
+            // Cells for rows that do not exist in the sheet stay null rather than empty; a failed
+            // read returns null.
             string[,] data = new string[rowCount, columnCount];
 
             try
@@ -61,6 +61,7 @@ namespace Zenvavan.Service
                 Autodesk.Revit.UI.TaskDialog taskDial = new Autodesk.Revit.UI.TaskDialog("Error!");
                 taskDial.MainContent = error.Message + "\n" + error.StackTrace;
                 taskDial.Show();
+                return null;
             }
 
             return data;
@@ -70,7 +71,7 @@ namespace Zenvavan.Service
         /// Null entries are written as empty strings, so every cell in the grid exists in the saved
         /// file.
         /// </summary>
-        public static void WriteDataMatrix(string path, string[,] array)
+        public static bool WriteDataMatrix(string path, string[,] array)
         {
             try
             {
@@ -102,19 +103,21 @@ namespace Zenvavan.Service
                     workbook.Write(stream);
                     stream.Close();
                 }
+                return true;
             }
             catch (System.Exception error)
             {
                 Autodesk.Revit.UI.TaskDialog taskDial = new Autodesk.Revit.UI.TaskDialog("Error!");
                 taskDial.MainContent = error.Message + "\n" + error.StackTrace;
                 taskDial.Show();
+                return false;
             }
         }
         /// <summary>
         /// Ragged rows are padded: with rows of 3 and 5 items the grid is 2 by 5, and the two
         /// missing cells of the first row are written empty.
         /// </summary>
-        public static void WriteDataMatrix(string path, List<List<string>> data)
+        public static bool WriteDataMatrix(string path, List<List<string>> data)
         {
             try
             {
@@ -139,13 +142,14 @@ namespace Zenvavan.Service
                         }
                     }
                 }
-                WriteDataMatrix(path, array);
+                return WriteDataMatrix(path, array);
             }
             catch (System.Exception error)
             {
                 Autodesk.Revit.UI.TaskDialog taskDial = new Autodesk.Revit.UI.TaskDialog("Error!");
                 taskDial.MainContent = error.Message + "\n" + error.StackTrace;
                 taskDial.Show();
+                return false;
             }
         }
     }
