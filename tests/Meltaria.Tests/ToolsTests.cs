@@ -292,5 +292,24 @@ namespace Meltaria.Tests
             new GetBusbarLine(doc, "L1").Set(out var missing);
             Assert.Null(missing);
         }
+
+        [Fact]
+        public void NamedFittingSearchReturnsTheFirstFoundDepthFirst()
+        {
+            var docs = Docs.Open();
+            var doc = docs.Doc;
+            var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).ToElements()[0].Id;
+            var start = Fitting(doc, BusbarType.Straight, At0, -X, X);
+            // Behind the start's first end a tray leads to a named angle; its second end touches a named tee.
+            var tray = CableTray.Create(doc, doc.AddCableTrayType("T").Id, new XYZ(-1, 0, 0), new XYZ(-5, 0, 0), level);
+            var angle = Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(new XYZ(-6, 0, 0), X, Y), X, Y);
+            var tee = Fitting(doc, BusbarType.THorisontal, HostTransforms.Placement(new XYZ(2, 0, 0), X, Y), -X, X, Y);
+            start.GetConnectors()[0].ConnectTo(tray.GetConnectors()[0]);
+            tray.GetConnectors()[1].ConnectTo(angle.GetConnectors()[0]);
+            start.GetConnectors()[1].ConnectTo(tee.GetConnectors()[0]);
+
+            new GetNonStraightWithLineName(docs, start).Set(out var found);
+            Assert.Same(angle, found);
+        }
     }
 }

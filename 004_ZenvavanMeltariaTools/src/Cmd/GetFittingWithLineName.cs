@@ -43,8 +43,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
         }
 
         /// <summary>
-        /// Depth-first; each nested call may set ft, and later connectors are still walked after
-        /// that call returns.
+        /// Depth-first; once a nested call sets ft, the walk stops, so the first match wins.
         /// </summary>
         private void CheckRecursive(ref Element straight, ref List<Element> curves)
         {
@@ -75,6 +74,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                             if (element.Id != fi.Id)
                                 curves.Add(fi);
                             CheckRecursive(ref el, ref curves);
+                            if (ft != null) return;
                         }
                     }
                 }
@@ -87,7 +87,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                         if (element.Id != el.Id)
                             curves.Add(el);
                         CheckRecursive(ref el, ref curves);
-                        
+                        if (ft != null) return;
                     }
                 }
             }

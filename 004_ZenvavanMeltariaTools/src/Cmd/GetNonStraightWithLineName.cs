@@ -86,6 +86,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                             // The walk passes through fittings of any busbar type, including named
                             // ones already in the visited list and unnamed ones.
                             CheckRecursive(ref r, ref curves);
+                            if (ft != null) return;
                         }
                     }
                 }
@@ -97,6 +98,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                         curves.Add(r);
                     }
                     CheckRecursive(ref r, ref curves);
+                    if (ft != null) return;
                 }
             }
         }
