@@ -265,6 +265,8 @@ namespace Meltaria.Tests
                 new GetExistFamilySymbol(doc, found).Set(out var existing);
                 Assert.Equal(id, existing);
 
+                Assert.Equal(State.Failed, new LoadFamily(doc, Path.Combine(cache, "Missing.rfa"), new Data.Element { Name = "Missing" }).Set(out id).State);
+
                 found.HostedParameters.Clear();
                 Assert.Equal(State.Failed, new CreateRfaBusbar(found, cache).Set(out _).State);
             }

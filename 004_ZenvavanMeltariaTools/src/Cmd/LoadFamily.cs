@@ -35,9 +35,13 @@ namespace Zenvavan.Meltaria.Tools.Cmd
             var el = elements?.FirstOrDefault(e => { return e.get_Parameter(M_ParameterSet.ME_GuidType.Guid)?.AsString() == this.el.Guid; });
             if (el == null)
             {
-                // LoadFamily returns false and leaves fm null when it fails, which makes the next
-                // line throw.
+                // LoadFamily returns false and leaves fm null when it fails; that is a failed step.
                 doc.LoadFamily(path, new AutomaticFamilyLoadOptions(), out fm);
+                if (fm == null)
+                {
+                    param = null;
+                    return Status.Failed($"Не удалось загрузить семейство \"{this.el.Name}\".");
+                }
             }
             else
             {
