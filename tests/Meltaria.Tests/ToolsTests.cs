@@ -95,6 +95,8 @@ namespace Meltaria.Tests
             Assert.True(Normal(doc, straight, angle));
             angle = Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(XYZ.Zero, X, -Y), -Y, X);
             Assert.False(Normal(doc, straight, angle));
+            // An angle joined to neither side of next shows its own hand, not next's.
+            Assert.False(Normal(doc, Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(new XYZ(20, 0, 0), Y, X), -Y, X), angle));
 
             // A tee joined by a run end shows its reversed facing, by its branch its reversed hand.
             var tee = Fitting(doc, BusbarType.THorisontal, HostTransforms.Placement(new XYZ(2, 0, 0), X, -Y), -X, X, Y);
@@ -112,6 +114,9 @@ namespace Meltaria.Tests
             Assert.True(Normal(doc, straight, cableSwitch));
             Assert.True(Normal(doc, cableSwitch, straight));
             Assert.False(Normal(doc, straight, Set(cableSwitch, M_ParameterSet.RotateSwitchboard, 1)));
+            var downSwitch = Set(Fitting(doc, BusbarType.SwitchboardCableSwitch_Down, HostTransforms.Placement(new XYZ(5, 5, 0), Y, -X), X), M_ParameterSet.Neutral, 1);
+            Assert.True(Normal(doc, straight, downSwitch));
+            Assert.True(Normal(doc, downSwitch, straight));
         }
 
         [Fact]

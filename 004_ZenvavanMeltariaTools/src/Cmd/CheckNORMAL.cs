@@ -446,7 +446,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
                         }
                     }
 
-                    return new[] { next.HandOrientation * n1 };
+                    return new[] { current.HandOrientation * n0 };
                 case BusbarType.AngleHorisontalDegree:
                 {
                     cns0 = cns0 ?? current.GetConnectors();
