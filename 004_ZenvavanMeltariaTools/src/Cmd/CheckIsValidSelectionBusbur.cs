@@ -27,7 +27,7 @@ namespace Zenvavan.Meltaria.Tools.Cmd
             var pLineName = element.get_Parameter(M_ParameterSet.LineName.Guid);
             // Elements without the line name parameter are rejected first.
             if (pLineName == null) return Status.Failed("Выделенный элемент не является шинопроводом \"Meltaria\". Используйте приложение \"Meltaria\", что бы построить трассу шинопровода.");
-            if (pLineName != null && string.IsNullOrEmpty(pLineName.AsString())) return Status.Failed($"Параметр \"{pLineName.Definition.Name}\" не должен быть пустым или состоять из пробелов.");
+            if (pLineName != null && string.IsNullOrWhiteSpace(pLineName.AsString())) return Status.Failed($"Параметр \"{pLineName.Definition.Name}\" не должен быть пустым или состоять из пробелов.");
             
             // The document must hold the list of BusbarLine data under its fixed key.
             var blData = docs.Doc.GetData<List<BusbarLine>>(BusbarLine.Guid);
