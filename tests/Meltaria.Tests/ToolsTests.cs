@@ -95,6 +95,8 @@ namespace Meltaria.Tests
             Assert.True(Normal(doc, straight, angle));
             angle = Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(XYZ.Zero, X, -Y), -Y, X);
             Assert.False(Normal(doc, straight, angle));
+            // An angle joined to neither side of next shows its own hand, not next's.
+            Assert.False(Normal(doc, Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(new XYZ(20, 0, 0), Y, X), -Y, X), angle));
 
             // A tee joined by a run end shows its reversed facing, by its branch its reversed hand.
             var tee = Fitting(doc, BusbarType.THorisontal, HostTransforms.Placement(new XYZ(2, 0, 0), X, -Y), -X, X, Y);
@@ -112,6 +114,9 @@ namespace Meltaria.Tests
             Assert.True(Normal(doc, straight, cableSwitch));
             Assert.True(Normal(doc, cableSwitch, straight));
             Assert.False(Normal(doc, straight, Set(cableSwitch, M_ParameterSet.RotateSwitchboard, 1)));
+            var downSwitch = Set(Fitting(doc, BusbarType.SwitchboardCableSwitch_Down, HostTransforms.Placement(new XYZ(5, 5, 0), Y, -X), X), M_ParameterSet.Neutral, 1);
+            Assert.True(Normal(doc, straight, downSwitch));
+            Assert.True(Normal(doc, downSwitch, straight));
         }
 
         [Fact]
@@ -265,6 +270,8 @@ namespace Meltaria.Tests
                 new GetExistFamilySymbol(doc, found).Set(out var existing);
                 Assert.Equal(id, existing);
 
+                Assert.Equal(State.Failed, new LoadFamily(doc, Path.Combine(cache, "Missing.rfa"), new Data.Element { Name = "Missing" }).Set(out id).State);
+
                 found.HostedParameters.Clear();
                 Assert.Equal(State.Failed, new CreateRfaBusbar(found, cache).Set(out _).State);
             }
@@ -291,6 +298,25 @@ namespace Meltaria.Tests
 
             new GetBusbarLine(doc, "L1").Set(out var missing);
             Assert.Null(missing);
+        }
+
+        [Fact]
+        public void NamedFittingSearchReturnsTheFirstFoundDepthFirst()
+        {
+            var docs = Docs.Open();
+            var doc = docs.Doc;
+            var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).ToElements()[0].Id;
+            var start = Fitting(doc, BusbarType.Straight, At0, -X, X);
+            // Behind the start's first end a tray leads to a named angle; its second end touches a named tee.
+            var tray = CableTray.Create(doc, doc.AddCableTrayType("T").Id, new XYZ(-1, 0, 0), new XYZ(-5, 0, 0), level);
+            var angle = Fitting(doc, BusbarType.AngleHorisontal, HostTransforms.Placement(new XYZ(-6, 0, 0), X, Y), X, Y);
+            var tee = Fitting(doc, BusbarType.THorisontal, HostTransforms.Placement(new XYZ(2, 0, 0), X, Y), -X, X, Y);
+            start.GetConnectors()[0].ConnectTo(tray.GetConnectors()[0]);
+            tray.GetConnectors()[1].ConnectTo(angle.GetConnectors()[0]);
+            start.GetConnectors()[1].ConnectTo(tee.GetConnectors()[0]);
+
+            new GetNonStraightWithLineName(docs, start).Set(out var found);
+            Assert.Same(angle, found);
         }
     }
 }
