@@ -131,25 +131,28 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar
                                                 var f = vectors.FirstOrDefault(e => e.Origin.IsAlmostEqualTo(conn.Key, 0.000000001));
                                                 if (f != null)
                                                 {
-                                                    // The first rotation uses the negated signed angle.
-                                                    // If the up directions still differ, the second
-                                                    // rotation uses the opposite sign, so whichever
-                                                    // direction was right ends aligned.
+                                                    // The first rotation turns the normal onto the up
+                                                    // direction about the connector's direction; the
+                                                    // second corrects what rounding left.
                                                     if (!f.UpDirection.IsAlmostEqualTo(cable.CurveNormal, 0.000000001))
                                                     {
-                                                        ElementTransformUtils.RotateElement(docs.Doc, cable.Id, Line.CreateBound(f.Origin, f.Origin + f.Direction), -AngleBetween(f.UpDirection, cable.CurveNormal));
+                                                        ElementTransformUtils.RotateElement(docs.Doc, cable.Id, Line.CreateBound(f.Origin, f.Origin + f.Direction), -AngleBetween(f.UpDirection, cable.CurveNormal, f.Direction));
                                                     }
                                                     if (!f.UpDirection.IsAlmostEqualTo(cable.CurveNormal, 0.000000001))
                                                     {
-                                                        ElementTransformUtils.RotateElement(docs.Doc, cable.Id, Line.CreateBound(f.Origin, f.Origin + f.Direction), AngleBetween(f.UpDirection, cable.CurveNormal));
+                                                        ElementTransformUtils.RotateElement(docs.Doc, cable.Id, Line.CreateBound(f.Origin, f.Origin + f.Direction), -AngleBetween(f.UpDirection, cable.CurveNormal, f.Direction));
                                                     }
                                                 }
                                             }
                                         }
                                     }
                                 }).RunOperation(new RotateCable(docs.Doc, cable, height, width));
-                            // This commit also runs when an operation stopped the chain, since the
-                            // state is not checked again.
+                            // A stopped chain rolls back; the group, left open, rolls back on dispose.
+                            if (pool.GetState() != State.Run)
+                            {
+                                tr.RollBack();
+                                return;
+                            }
                             tr.Commit();
                         }
                         transaction.Assimilate();
@@ -159,13 +162,12 @@ namespace Zenvavan.Meltaria.Tools.JoinBusbar
         }
 
         /// <summary>
-        /// Signed angle whose sign comes from the dot product: 0.5 rad between vectors with a
-        /// negative dot product returns -0.5.
+        /// Angle from norm1 to norm2, negative when that turn is clockwise about the axis.
         /// </summary>
-        private double AngleBetween(XYZ norm1, XYZ norm2)
+        private double AngleBetween(XYZ norm1, XYZ norm2, XYZ axis)
         {
             var res = norm1.AngleTo(norm2);
-            if (norm1.DotProduct(norm2) < 0)
+            if (norm1.CrossProduct(norm2).DotProduct(axis) < 0)
                 res = -res;
             return res;
         }
