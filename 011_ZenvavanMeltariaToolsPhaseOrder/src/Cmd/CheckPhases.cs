@@ -33,7 +33,8 @@ namespace Zenvavan.Meltaria.Tools.PhaseOrder.Cmd
             // transaction.
             docs.Doc.Regenerate();
 
-            List<FamilyInstance> checkedFI = new List<FamilyInstance>();
+            // The start element counts as visited, so a neighbour linking back never reorders it.
+            List<FamilyInstance> checkedFI = new List<FamilyInstance> { element };
 
             CheckRecursive(element, ref checkedFI);
 
