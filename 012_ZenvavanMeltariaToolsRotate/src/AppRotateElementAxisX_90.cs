@@ -122,6 +122,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate
 
                                 con1 = item;
                                 con2 = c;
+                                isExit = true;
                                 break;
                             }
                         }

@@ -37,9 +37,8 @@ public class ConnectFindConnectors : IOperation
             var conns = new Dictionary<Connector, double>();
             foreach (var cc in list[1])
             {
-                // Dictionary.Add throws if list[1] holds the same connector twice, which
-                // Disconnect can produce.
-                conns.Add(cc, (cc.Origin-c.Origin).GetLength());
+                // list[1] may hold the same connector twice (see Disconnect); it is kept once.
+                conns[cc] = (cc.Origin-c.Origin).GetLength();
                 if (!c.IsConnected && c.Origin.IsAlmostEqualTo(cc.Origin,1e-09))
                 {
                     MessageBox.Show(cc.Owner.ToString());
