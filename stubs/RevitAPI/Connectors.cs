@@ -91,7 +91,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Family connector info; null for the connectors of MEP curves.</summary>
         public MEPConnectorInfo GetMEPConnectorInfo()
         {
-            return Template == null ? null : new MEPConnectorInfo();
+            return Template == null ? null : new MEPConnectorInfo(this);
         }
 
         internal ConnectorTemplate Template { get; }
@@ -101,12 +101,16 @@ namespace Autodesk.Revit.DB
 
     public class MEPConnectorInfo
     {
-        internal MEPConnectorInfo()
+        private readonly Connector connector;
+
+        internal MEPConnectorInfo(Connector connector)
         {
+            this.connector = connector;
         }
 
-        /// <summary>The connector of the same element this one is linked to in the family: the stand-in's families link none.</summary>
-        public Connector LinkedConnector => null;
+        /// <summary>The connector of the same element this one is linked to in the family (its template's LinkedId), or null.</summary>
+        public Connector LinkedConnector => connector.Template.LinkedId is int id
+            ? ((IConnectorOwner)connector.Owner).OwnedConnectors.FirstOrDefault(c => c.Id == id) : null;
     }
 
     /// <summary>Set of connectors (non-generic enumeration, like Revit's).</summary>

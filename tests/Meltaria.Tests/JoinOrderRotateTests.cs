@@ -1,4 +1,5 @@
 using System.Linq;
+using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.StandIn;
@@ -7,6 +8,8 @@ using Zenvavan.Meltaria.Tools.JoinBusbar.Cmd;
 using Zenvavan.Meltaria.Tools.Model;
 using Zenvavan.Meltaria.Tools.PhaseOrder.Cmd;
 using Zenvavan.Meltaria.Tools.Rotate.Cmd;
+using Zenvavan.Operation;
+using Zenvavan.Operation.Utility;
 using Zenvavan.Service;
 using StorageType = Autodesk.Revit.DB.StorageType;
 
@@ -21,14 +24,16 @@ namespace Meltaria.Tests
         private static int families;
 
         /// <summary>A busbar fitting of the given kind at a point, with one connector at each local end, pointing outwards.</summary>
-        private static FamilyInstance Fitting(Document doc, BusbarType type, XYZ at, params XYZ[] ends)
+        private static FamilyInstance Fitting(Document doc, BusbarType type, XYZ at, params XYZ[] ends) => Fitting(doc, type, at, out _, ends);
+
+        private static FamilyInstance Fitting(Document doc, BusbarType type, XYZ at, out FamilySymbolDefinition symbol, params XYZ[] ends)
         {
             var def = new FamilyDefinition("F" + ++families, BuiltInCategory.OST_CableTrayFitting);
             foreach (var p in new[] { M_ParameterSet.Amperage, M_ParameterSet.Height, M_ParameterSet.Width })
                 def.AddInstanceParameter(ParameterTemplate.Shared(p.Guid, p.Name, StorageType.Double, Util.MmToFoot(300)));
             foreach (var p in new[] { M_ParameterSet.Neutral, M_ParameterSet.CastBusbar })
                 def.AddInstanceParameter(ParameterTemplate.Shared(p.Guid, p.Name, StorageType.Integer, 0));
-            var symbol = def.AddSymbol("1")
+            symbol = def.AddSymbol("1")
                 .AddTypeParameter(ParameterTemplate.Shared(M_ParameterSet.BusbarType.Guid, M_ParameterSet.BusbarType.Name, StorageType.Integer, (int)type));
             for (int i = 0; i < ends.Length; i++)
                 symbol.AddConnector(i + 1, ends[i], ends[i]);
@@ -43,6 +48,18 @@ namespace Meltaria.Tests
             tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM).Set(Util.MmToFoot(widthMm));
             tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).Set(Util.MmToFoot(heightMm));
             return tray;
+        }
+
+        /// <summary>Runs each step directly, as the Operator does, without its message boxes.</summary>
+        private sealed class Steps : IOperator
+        {
+            public IOperator RunOperation<T>(IOperation<T> operation, out T p) { operation.Set(out p); return this; }
+            public IOperator RunOperation(Action<IOperator> callback) { callback(this); return this; }
+            public IOperator RunOperation(Func<Status> callback) { callback(); return this; }
+            public IOperator RunOperation(IOperation operation) { operation.Set(); return this; }
+            public IOperator Clear() => this;
+            public State GetState() => State.Run;
+            public void Dispose() { }
         }
 
         private static Connector At(Element e, XYZ p) => Util.GetConnectors(e).Single(c => c.Origin.IsAlmostEqualTo(p, 1e-6));
@@ -130,17 +147,48 @@ namespace Meltaria.Tests
             Assert.Equal(125, Util.FootToMm(tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).AsDouble()), 6);
         }
 
-        [Fact]
-        public void RotateUnitOfAFittingWithNoLinkedConnectorsTurnsAboutItsConnectedEnd()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RotateUnitOfAFittingWhoseConnectedEndIsNotLinkedTurnsAboutThatEnd(bool othersLinked)
         {
             var docs = Docs.Open();
-            var angle = Fitting(docs.Doc, BusbarType.AngleHorisontal, XYZ.Zero, new XYZ(-1, 0, 0), new XYZ(0, 1, 0));
+            var angle = Fitting(docs.Doc, BusbarType.AngleHorisontal, XYZ.Zero, out var symbol, new XYZ(-1, 0, 0), new XYZ(0, 1, 0), new XYZ(1, 0, 0));
+            if (othersLinked)
+                (symbol.Connectors[0].LinkedId, symbol.Connectors[2].LinkedId) = (3, 1);
             var next = Fitting(docs.Doc, BusbarType.Straight, new XYZ(0, 2, 0), new XYZ(0, -1, 0), new XYZ(0, 1, 0));
             Join(angle, next, new XYZ(0, 1, 0));
 
             var axis = Zenvavan.Meltaria.Tools.Rotate.Unit.UnitBusbar.Create(angle).GetAxis();
 
             Assert.True(axis.Direction.IsAlmostEqualTo(XYZ.BasisY, 1e-9), axis.Direction.ToString());
+        }
+    
+        [Fact]
+        public void StepsOfAWalkSkipAStandardFittingWithoutTheBusbarParameters()
+        {
+            var docs = Docs.Open();
+            var def = new FamilyDefinition("Standard", BuiltInCategory.OST_ConduitFitting);
+            def.AddSymbol("1").AddConnector(1, new XYZ(-1, 0, 0), new XYZ(-1, 0, 0));
+            var standard = docs.Doc.PlaceInstance((FamilySymbol)docs.Doc.GetElement(docs.Doc.AddFamily(def).GetFamilySymbolIds().First()), new XYZ(2, 0, 0));
+            var angle = Fitting(docs.Doc, BusbarType.AngleHorisontal, XYZ.Zero, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
+            angle.AddSharedParameter(M_ParameterSet.LineName.Guid, M_ParameterSet.LineName.Name, StorageType.String, "L1");
+            Join(angle, standard, new XYZ(1, 0, 0));
+
+            Assert.Equal(State.Run, new CheckAndRotateAllElements2(docs, null, null, angle, 1, 1).Set().State);
+            Assert.Equal(State.Run, new CheckAndRotateAllElements3(docs, null, null, angle, 1, 1).Set().State);
+            Assert.Equal(State.Run, new OrderElement(docs, null, standard).Set().State);
+        }
+
+        [Fact]
+        public void RotatingAKombiWithNoNeighbourTurnsItAQuarter()
+        {
+            var docs = Docs.Open();
+            var kombi = Fitting(docs.Doc, BusbarType.KombiRight, XYZ.Zero, new XYZ(-1, 0, 0), new XYZ(0, 1, 0));
+
+            Zenvavan.Meltaria.Tools.Rotate.Unit.UnitBusbar.Create(kombi).Rotate90(docs, new Steps(), null);
+
+            Assert.True(kombi.GetTotalTransform().BasisY.IsAlmostEqualTo(XYZ.BasisZ, 1e-9), kombi.GetTotalTransform().BasisY.ToString());
         }
     }
 }

@@ -32,6 +32,9 @@ namespace Zenvavan.Meltaria.Tools.PhaseOrder.Cmd
             using (Operator localPool = new Operator())
             {
                 var paramType = element.Symbol.get_Parameter(M_ParameterSet.BusbarType.Guid);
+                // Families without the bus duct type code, such as panels, are left unchanged.
+                if (paramType == null)
+                    return Status.Run();
                 var tr = element.GetTotalTransform();
 
                 // Codes below 200 are straight sections, which only toggle their neutral flag.

@@ -68,8 +68,8 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Cmd
 
         public Status Set()
         {
-            // Every neighbour is compared against this line name; elements without the parameter
-            // would fail on the read.
+            // Every neighbour is compared against this line name; neighbours without the parameter
+            // are skipped, but the start element must have it.
             this.lineName = this.element.get_Parameter(M_ParameterSet.LineName.Guid).AsString();
 
             List<Element> elements = new List<Element>();
@@ -114,7 +114,7 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Cmd
                     Element next = Service.Util.GetReferenceOfConnector(connector);
                     if (next != null)
                     {
-                        if (next.get_Parameter(M_ParameterSet.LineName.Guid).AsString() == this.lineName)
+                        if (next.get_Parameter(M_ParameterSet.LineName.Guid) is Parameter name && name.AsString() == this.lineName)
                         {
                             if (next is FamilyInstance f)
                             {

@@ -92,8 +92,10 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
             Zenvavan.Meltaria.Tools.RotateUnit.UnitBusbar.Create(fi).Rotate(repo);
            
             
-            // Uses the other connector of this fitting, so it assumes a pair was found; with none
-            // connected, con1 is null and this throws.
+            // With no connected neighbour there is nothing to move onto or reconnect.
+            if (con1 == null)
+                return;
+            // Uses the other connector of this fitting.
             con1 = cns.FirstOrDefault(e => e.Id != con1.Id);
             // Translates the fitting so the new connector lands on the former neighbour's
             // connector, e.g. from (0,0,0) to (1,2,0) moves by (1,2,0).

@@ -201,7 +201,8 @@ namespace Zenvavan.Meltaria.Tools.Rotate.Unit
                     }
                 }
             }
-            else
+            // Also when no connected connector is linked.
+            if (connector == null)
             {
                 foreach (Connector next in this.cns)
                 {

@@ -170,6 +170,9 @@ namespace Autodesk.Revit.StandIn
 
         public string Description { get; set; } = string.Empty;
 
+        /// <summary>Id of the connector of the same family this one is linked to, or null.</summary>
+        public int? LinkedId { get; set; }
+
         /// <summary>Local frame: origin, BasisX, BasisY = Z x X, BasisZ = Direction.</summary>
         internal Transform LocalFrame()
         {
