@@ -135,5 +135,25 @@ namespace Meltaria.Tests
                 Assert.Equal(el.Guid, saved.Symbols[0].TypeParameters.Single(t => t.Guid == M_ParameterSet.ME_GuidType.Guid).Value);
             }
         }
+
+        [Fact]
+        public void ContextsAttachTheAssemblyResolverOnce()
+        {
+            Library.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "db", "db_library.db");
+            new EFRepository().Dispose();
+            new EFRepository().Dispose();
+            int retries = 0;
+            ResolveEventHandler count = (s, e) => { if (e.Name == "Meltaria.Missing") retries++; return null; };
+            AppDomain.CurrentDomain.AssemblyResolve += count;
+            try
+            {
+                Assert.ThrowsAny<IOException>(() => System.Reflection.Assembly.Load("Meltaria.Missing, Version=1.0.0.0"));
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.AssemblyResolve -= count;
+            }
+            Assert.Equal(1, retries);
+        }
     }
 }

@@ -13,6 +13,8 @@ namespace Zenvavan.Meltaria.Base.Repository.Context
                 .Select(a => a.FullName)
                 .ToList();
 
+            // Detached first, so each context's call leaves the handler attached once.
+            AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
         }
 
