@@ -15,7 +15,7 @@ namespace Zenvavan.Meltaria.Base.Backend {
     /// </summary>
     internal class OpenedFamily {
         /// <summary>
-        /// Static, so one repository is created lazily and shared by all instances and later runs.
+        /// Static, but made afresh on each run, so changes a failed run left pending are dropped.
         /// </summary>
         private static IRepository repo;
         
@@ -244,9 +244,8 @@ namespace Zenvavan.Meltaria.Base.Backend {
                     copyDir = new DirectoryInfo(copyPath);
                 }
 
-                if (repo == null) {
-                    repo = new EFRepository();
-                }
+                repo?.Dispose();
+                repo = new EFRepository();
 
                 // Description has its quotes stripped; null when the formula is empty.
                 string description = Docs.Doc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION).Formula?.Replace("\"", "");

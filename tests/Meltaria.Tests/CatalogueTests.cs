@@ -137,6 +137,27 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void CatalogueRunAfterAFailedRunStoresTheFamilyOnce()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var (_, uiapp, _) = FamilyDocument(dir, ParameterTemplate.Shared(M_ParameterSet.ME_GuidType.Guid, "M_Guid", Autodesk.Revit.DB.StorageType.String, ""));
+            string blocker = Directory.CreateDirectory(Path.Combine(dir, "Copy", "Busbar.rfa")).FullName;
+
+            new OpenedFamily().AddFamily();
+            // The copy path is a folder, so saving the copy throws; the job's error box needs a display under Mono.
+            try { uiapp.Idle(); } catch (Exception) { }
+            Directory.Delete(blocker);
+            new OpenedFamily().AddFamily();
+            uiapp.Idle();
+
+            using (var repo = new EFRepository())
+            {
+                Assert.Single(repo.Elements.Select());
+                Assert.Single(repo.Parameters.Select());
+            }
+        }
+
+        [Fact]
         public void ContextsAttachTheAssemblyResolverOnce()
         {
             Library.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "db", "db_library.db");
@@ -154,6 +175,24 @@ namespace Meltaria.Tests
                 AppDomain.CurrentDomain.AssemblyResolve -= count;
             }
             Assert.Equal(1, retries);
+        }
+
+        private static (Application, UIApplication, Document) FamilyDocument(string dir, params ParameterTemplate[] typeParameters)
+        {
+            Library.path = Path.Combine(dir, "db", "db_library.db");
+            ExternalEvent.ClearPending();
+            RevitExternalEvent.ExEvent = ExternalEvent.Create(new RevitExternalEvent());
+            var app = new Application();
+            var uiapp = new UIApplication(app);
+            var description = ParameterTemplate.BuiltIn(BuiltInParameter.ALL_MODEL_DESCRIPTION, Autodesk.Revit.DB.StorageType.String);
+            description.Formula = "\"Секция\"";
+            var symbol = new FamilyDefinition("Busbar", BuiltInCategory.OST_CableTrayFitting);
+            var type = symbol.AddSymbol("1000").AddTypeParameter(description);
+            foreach (var t in typeParameters) type.AddTypeParameter(t);
+            var doc = app.CreateFamilyDocument(symbol, Path.Combine(dir, "Busbar.rfa"));
+            doc.AddView(ViewType.ThreeD, "Вид 1");
+            uiapp.ActivateDocument(doc);
+            return (app, uiapp, doc);
         }
     }
 }
