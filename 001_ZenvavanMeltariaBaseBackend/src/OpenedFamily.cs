@@ -24,39 +24,39 @@ namespace Zenvavan.Meltaria.Base.Backend {
         }
         
         /// <summary>
-        /// Does nothing when the family lacks the ID parameter, so no copy is saved and the later
-        /// zip read expects an existing file at the path.
+        /// Stamps the ID only when the family has the ID parameter; the copy is saved either way,
+        /// since the later zip read expects it at the path.
         /// </summary>
         private void SetGuid(CachedDocs.Documents Docs, string guid, string path) {
             FamilyParameter param = Docs.Doc.FamilyManager.get_Parameter(Zenvavan.Meltaria.Tools.Model.M_ParameterSet.ME_GuidType.Guid);
-            if (param != null) {
-                var fp = Docs.Doc.PathName;
-                SaveAsOptions opt = null;
+            var fp = Docs.Doc.PathName;
+            SaveAsOptions opt = null;
 
-                // Leaves a 3D view active before the changes below, which include deleting the
-                // "{3D}" view.
-                if (Docs.Doc.ActiveView is View3D) {
-                    View fs = new FilteredElementCollector(Docs.Doc)
-                        .OfClass(typeof(View))
-                        .Cast<View>()
-                        .FirstOrDefault(e => e is ViewPlan);
-                    Docs.Uidoc.ActiveView = fs;
-                }
-                
-                using (Transaction t = new Transaction(Docs.Doc, "tx")) {
-                    t.Start();
-                    // Stored as a quoted string formula, so the ID becomes a text constant.
-                    Docs.Doc.FamilyManager.SetFormula(param, $"\"{guid}\"");
-                    // Built inside the transaction because it deletes a view and edits parameters.
-                    opt = GetSaveAsOptions(Docs, path);
-                    t.Commit();
-                }
-                
-                // Saves to the copy path first, then back to the original path so the document is
-                // again bound to its own file.
-                Docs.Doc.SaveAs(path, opt);
-                Docs.Doc.SaveAs(fp, opt);
+            // Leaves a 3D view active before the changes below, which include deleting the
+            // "{3D}" view.
+            if (Docs.Doc.ActiveView is View3D) {
+                View fs = new FilteredElementCollector(Docs.Doc)
+                    .OfClass(typeof(View))
+                    .Cast<View>()
+                    .FirstOrDefault(e => e is ViewPlan);
+                Docs.Uidoc.ActiveView = fs;
             }
+            
+            using (Transaction t = new Transaction(Docs.Doc, "tx")) {
+                t.Start();
+                // Stored as a quoted string formula, so the ID becomes a text constant.
+                if (param != null) {
+                    Docs.Doc.FamilyManager.SetFormula(param, $"\"{guid}\"");
+                }
+                // Built inside the transaction because it deletes a view and edits parameters.
+                opt = GetSaveAsOptions(Docs, path);
+                t.Commit();
+            }
+            
+            // Saves to the copy path first, then back to the original path so the document is
+            // again bound to its own file.
+            Docs.Doc.SaveAs(path, opt);
+            Docs.Doc.SaveAs(fp, opt);
         }
 
         /// <summary>
@@ -89,11 +89,11 @@ namespace Zenvavan.Meltaria.Base.Backend {
                     
                     Autodesk.Revit.DB.Parameter paramC = Docs.Doc.OwnerFamily.get_Parameter(BuiltInParameter.FAMILY_ALWAYS_VERTICAL);
                     // Always vertical is cleared, then set back to 1 only when the busbar type
-                    // formula is exactly "101".
+                    // is 101.
                     paramC.Set(0);
                     FamilyParameter param = Docs.Doc.FamilyManager.get_Parameter(Zenvavan.Meltaria.Tools.Model.M_ParameterSet.BusbarType.Guid);
                     
-                    if (param != null && param.CanAssignFormula && param.Formula == "101") {
+                    if (param != null && param.CanAssignFormula && Docs.Doc.FamilyManager.CurrentType.AsInteger(param) == 101) {
                         paramC.Set(1);
                     }
                     
@@ -221,11 +221,11 @@ namespace Zenvavan.Meltaria.Base.Backend {
 
         private void SetParameters(IRepository repo, Data.Element el, DataObject obj, CachedDocs.Documents Docs) {
             FamilyParameter param = Docs.Doc.FamilyManager.get_Parameter(Zenvavan.Meltaria.Tools.Model.M_ParameterSet.BusbarType.Guid);
-            if (param != null) {
+            // The type's value, so a plain value or a non-literal formula is read as well; a
+            // parameter holding no integer is skipped like a missing one.
+            if (param != null && Docs.Doc.FamilyManager.CurrentType.AsInteger(param) is int type) {
                 var def = obj.SetUserDefinition(repo, Data.Model.DefinitionType.BusbarType);
-                // Throws when the busbar type formula is empty or not an integer, which aborts the
-                // run before SaveChanges.
-                obj.SetParameter(repo, el, def, Int32.Parse(param.Formula));
+                obj.SetParameter(repo, el, def, type);
             }
         }
 

@@ -137,6 +137,31 @@ namespace Meltaria.Tests
         }
 
         [Fact]
+        public void CatalogueJobSavesTheCopyOfAFamilyWithoutTheIdAndStoresItsPlainBusbarTypeValue()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var (app, uiapp, _) = FamilyDocument(dir, ParameterTemplate.Shared(M_ParameterSet.BusbarType.Guid, "M_BusbarType", Autodesk.Revit.DB.StorageType.Integer, 101));
+
+            new OpenedFamily().AddFamily();
+            uiapp.Idle();
+
+            using (var repo = new EFRepository())
+            {
+                var stored = repo.Parameters.Select(null, p => p.Definition);
+                Assert.Equal(101, stored.Single(p => p.Definition.DefinitionType == DefinitionType.BusbarType).AsInteger);
+                string copy = Path.Combine(dir, "Copy", "Busbar.rfa");
+                using (var zip = new ZipArchive(new MemoryStream(stored.Single(p => p.Definition.DefinitionType == DefinitionType.BYTE).AsByte)))
+                using (var entry = new MemoryStream())
+                {
+                    Assert.Single(zip.Entries).Open().CopyTo(entry);
+                    Assert.Equal(File.ReadAllBytes(copy), entry.ToArray());
+                }
+                Assert.True(app.FamilyCatalogue.TryResolve(copy, out FamilyDefinition saved));
+                Assert.True(saved.AlwaysVertical);
+            }
+        }
+
+        [Fact]
         public void CatalogueRunAfterAFailedRunStoresTheFamilyOnce()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
