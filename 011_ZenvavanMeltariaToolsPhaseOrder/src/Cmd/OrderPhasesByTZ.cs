@@ -31,7 +31,8 @@ namespace Zenvavan.Meltaria.Tools.PhaseOrder.Cmd
         {
             docs.Doc.Regenerate();
 
-            List<FamilyInstance> checkedFI = new List<FamilyInstance>();
+            // The start element counts as visited, so a neighbour linking back never reorders it.
+            List<FamilyInstance> checkedFI = new List<FamilyInstance> { element as FamilyInstance };
 
             // A start element that is not a family instance becomes null here.
             CheckRecursive(element as FamilyInstance, ref checkedFI);

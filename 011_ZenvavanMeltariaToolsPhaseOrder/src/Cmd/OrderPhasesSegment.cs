@@ -32,7 +32,8 @@ namespace Zenvavan.Meltaria.Tools.PhaseOrder.Cmd
         {
             docs.Doc.Regenerate();
 
-            List<FamilyInstance> checkedFI = new List<FamilyInstance>();
+            // The start element counts as visited, so a neighbour linking back never reorders it.
+            List<FamilyInstance> checkedFI = new List<FamilyInstance> { element as FamilyInstance };
 
             CheckRecursive(element as FamilyInstance, ref checkedFI);
 
