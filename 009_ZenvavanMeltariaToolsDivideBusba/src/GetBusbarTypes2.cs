@@ -53,7 +53,7 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
                     // The new type name carries the rating and the length in millimetres, e.g.
                     // 3000 mm at 630 gives "...630A-3000".
                     var newType = fi.Symbol.Duplicate($"E3 3L+N+PE {(int)amperage}A-{(int)Math.Round(Util.FootToMm(lenghts.ElementAt(i)))}");
-                    newType.get_Parameter(M_ParameterSet.Length.Guid).Set(lenghts.ElementAt(i));
+                    newType.get_Parameter(M_ParameterSet.A.Guid).Set(lenghts.ElementAt(i));
                     // Adding the new type to the search list lets a later equal length reuse it
                     // instead of duplicating again.
                     fiTypes.Add(newType);

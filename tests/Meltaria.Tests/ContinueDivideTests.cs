@@ -166,5 +166,73 @@ namespace Meltaria.Tests
             Assert.Equal(Mm(200), tray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM).AsDouble(), 9);
             Assert.Equal(1000, fitting.get_Parameter(M_ParameterSet.Amperage.Guid).AsDouble());
         }
+
+        [Fact]
+        public void GetIntersectionDataFailsAndDeletesNothingWhenNoRunCrossesTheCable()
+        {
+            var docs = Docs.Open();
+            var cable = Tray(docs.Doc, XYZ.Zero, Z * 5);
+            var run = Tray(docs.Doc, X * 3, X * 3 + Y * 5);
+
+            var status = new GetIntersectionData(docs, new List<Element> { run }, cable).Set(out _);
+
+            Assert.Equal(State.Failed, status.State);
+            Assert.NotNull(docs.Doc.GetElement(cable.Id));
+            Assert.NotNull(docs.Doc.GetElement(run.Id));
+        }
+
+        [Fact]
+        public void GetBusbarTypes2MakesOneTypeForTwoEqualLengths()
+        {
+            var docs = Docs.Open();
+            var def = new FamilyDefinition("T" + ++families, BuiltInCategory.OST_CableTrayFitting);
+            def.AddInstanceParameter(ParameterTemplate.Shared(M_ParameterSet.Length.Guid, M_ParameterSet.Length.Name, StorageType.Double, 0.0));
+            def.AddSymbol("1000")
+               .AddTypeParameter(ParameterTemplate.Shared(M_ParameterSet.A.Guid, M_ParameterSet.A.Name, StorageType.Double, Mm(1000)))
+               .AddTypeParameter(ParameterTemplate.Shared(M_ParameterSet.Amperage.Guid, M_ParameterSet.Amperage.Name, StorageType.Double, 630.0));
+            var symbol = docs.Doc.AddFamily(def).GetFamilySymbolIds().Select(id => (FamilySymbol)docs.Doc.GetElement(id)).First();
+            var fi = docs.Doc.PlaceInstance(symbol, XYZ.Zero);
+
+            var status = new GetBusbarTypes2(docs, fi, new[] { Mm(3000), Mm(3000) }).Set(out var types);
+
+            Assert.Equal(State.Run, status.State);
+            var t = types.ToList();
+            Assert.Same(t[0], t[1]);
+            Assert.NotSame(symbol, t[0]);
+            Assert.Equal(Mm(3000), t[0].get_Parameter(M_ParameterSet.A.Guid).AsDouble(), 9);
+        }
+
+        /// <summary>Places a section at p by a tray from p along X and runs the step; returns its transform.</summary>
+        private static Transform Rotated(XYZ p, System.Func<Docs, FamilyInstance, IEnumerable<Connector>, CableTray, IOperation> step)
+        {
+            var docs = Docs.Open();
+            var tray = Tray(docs.Doc, p, p + X * 5);
+            var fi = docs.Doc.PlaceInstance(Section(docs.Doc, 1), HostTransforms.Placement(p, X, Y));
+            new GetCableConnectors(tray).Set(out var cons);
+            step(docs, fi, cons, tray).Set();
+            return fi.GetTransform();
+        }
+
+        [Fact]
+        public void RotateBusbar0TurnsASectionAwayFromTheOriginAsOneAtIt()
+        {
+            var line = new BusbarLine { LineName = "L1", PositionType = PositionType.Horizontal };
+            System.Func<Docs, FamilyInstance, IEnumerable<Connector>, CableTray, IOperation> step = (d, fi, cons, tray) => new RotateBusbar0(d, fi, cons, line);
+
+            var atOrigin = Rotated(XYZ.Zero, step);
+            var away = Rotated(new XYZ(10, 20, 3), step);
+
+            Assert.True(away.BasisX.IsAlmostEqualTo(atOrigin.BasisX, 1e-9));
+            Assert.True(away.BasisY.IsAlmostEqualTo(atOrigin.BasisY, 1e-9));
+        }
+
+        [Fact]
+        public void RotateBusbar00TurnsTheFacingOntoTheTrayNormalAwayFromTheOrigin()
+        {
+            CableTray cable = null;
+            var t = Rotated(new XYZ(10, 20, 3), (d, fi, cons, tray) => { cable = tray; return new RotateBusbar00(d, fi, cons, tray, null); });
+
+            Assert.True(t.BasisY.IsAlmostEqualTo(cable.CurveNormal, 1e-9));
+        }
     }
 }

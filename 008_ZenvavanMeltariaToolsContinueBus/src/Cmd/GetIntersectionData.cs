@@ -62,7 +62,12 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
                     }
                 }
             }
-            // When nothing crossed, elem is still null here.
+            // When nothing crossed, elem is still null: the step fails and deletes nothing.
+            if (elem == null)
+            {
+                param = null;
+                return Status.Failed();
+            }
             foreach (Connector e in Util.GetConnectors(elem))
             {
                 var eElem = Util.GetReferenceOfConnector(e);
