@@ -38,11 +38,11 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
             XYZ cableStartPoint = cable.GetCurve().GetEndPoint(0);
             XYZ cableEndPoint = cable.GetCurve().GetEndPoint(1);
 
-            // A tray direction at zero angle to Z has no plan direction, so the plan turn is
+            // A tray direction at zero or pi angle to Z has no plan direction, so the plan turn is
             // skipped.
             double angleZ = AngleBetweenThreePoints((cableEndPoint - cableStartPoint).Normalize(), XYZ.BasisZ);
             Transform fiTran = fi.GetTransform();
-            if (!(Math.Abs(angleZ) < 1e-06))
+            if (!(Math.Abs(angleZ) < 1e-06 || Math.PI - Math.Abs(angleZ) < 1e-06))
             {
                 //projecting points , so the angle between them will be found
                 XYZ proj1 = new XYZ(cableEndPoint.X, cableEndPoint.Y, cableStartPoint.Z);
@@ -187,7 +187,7 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
             tr = fi.GetTransform();
             Transform conTr = cableCons.ElementAt(0).CoordinateSystem;
             angle = tr.BasisY.AngleTo(conTr.BasisY);
-            axle = Line.CreateUnbound(tr.Origin, tr.Origin + tr.BasisX);
+            axle = Line.CreateUnbound(tr.Origin, tr.BasisX);
             // Turns about its X axis by 90 degrees less the angle between its Y and the
             // connector's Y.
             ElementTransformUtils.RotateElement(docs.Doc, fi.Id, axle, -angle + Math.PI * 0.5);
@@ -196,7 +196,7 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
                 // Horizontal positions get one more quarter turn about the run direction.
                 if(busbar.PositionType == PositionType.Horizontal)
                 {
-                    axle = Line.CreateUnbound(tr.Origin, tr.Origin + direction);
+                    axle = Line.CreateUnbound(tr.Origin, direction);
                     ElementTransformUtils.RotateElement(docs.Doc, fi.Id, axle, Math.PI * 0.5);
                 }
             }
@@ -260,8 +260,9 @@ namespace Zenvavan.Meltaria.Tools.DivideBusbar.Cmd
             XYZ fiNorm = fi.FacingOrientation;
             XYZ cableNorm = cable.CurveNormal;
             angle = fiNorm.AngleTo(cableNorm);
-            axle = Line.CreateUnbound(tr.Origin, tr.Origin + fi.HandOrientation);
-            // AngleTo is unsigned, so the turn is always by minus the angle about the hand axis.
+            axle = Line.CreateUnbound(tr.Origin, fi.HandOrientation);
+            // AngleTo is unsigned, so the turn takes its sign from the side of the normal about the hand axis.
+            if (fiNorm.CrossProduct(cableNorm).DotProduct(fi.HandOrientation) > 0) { angle = -angle; }
             ElementTransformUtils.RotateElement(docs.Doc, fi.Id, axle, -angle);
             return Status.Run();
         }
