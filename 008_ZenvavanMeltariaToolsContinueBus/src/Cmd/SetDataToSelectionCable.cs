@@ -28,11 +28,11 @@ namespace Zenvavan.Meltaria.Tools.ContinueBusbar.Cmd
                     data.SelectionElement.get_Parameter(M_ParameterSet.Amperage.Guid).Set((double)(int)data.SelectionBusbar.AmperageType);
                 return Status.Run();
             }
-            catch
+            catch (Exception e)
             {
-                // Any exception, such as a missing parameter, still returns Run so the workflow
-                // continues; the width may already be written when the height fails.
-                return Status.Run();
+                // Any exception, such as a missing parameter, fails the step with its message; the
+                // width may already be written when the height fails.
+                return Status.Failed(e.Message);
             }
         }
     }
