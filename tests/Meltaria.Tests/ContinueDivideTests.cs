@@ -202,11 +202,12 @@ namespace Meltaria.Tests
             Assert.Equal(Mm(3000), t[0].get_Parameter(M_ParameterSet.A.Guid).AsDouble(), 9);
         }
 
-        /// <summary>Places a section at p by a tray from p along X and runs the step; returns its transform.</summary>
+        /// <summary>Places a section at p by a tray from p along X, rolled 0.5 rad, and runs the step; returns its transform.</summary>
         private static Transform Rotated(XYZ p, System.Func<Docs, FamilyInstance, IEnumerable<Connector>, CableTray, IOperation> step)
         {
             var docs = Docs.Open();
             var tray = Tray(docs.Doc, p, p + X * 5);
+            ElementTransformUtils.RotateElement(docs.Doc, tray.Id, Line.CreateUnbound(p, X), 0.5);
             var fi = docs.Doc.PlaceInstance(Section(docs.Doc, 1), HostTransforms.Placement(p, X, Y));
             new GetCableConnectors(tray).Set(out var cons);
             step(docs, fi, cons, tray).Set();
