@@ -92,21 +92,10 @@ namespace Meltaria.Tests
         public void CatalogueJobStoresTheZippedCopyAndBusbarTypeAndUpdatesItsEntryOnTheNextRun()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Library.path = Path.Combine(dir, "db", "db_library.db");
-            ExternalEvent.ClearPending();
-            RevitExternalEvent.ExEvent = ExternalEvent.Create(new RevitExternalEvent());
-            var app = new Application();
-            var uiapp = new UIApplication(app);
             var busbarType = ParameterTemplate.Shared(M_ParameterSet.BusbarType.Guid, "M_BusbarType", Autodesk.Revit.DB.StorageType.Integer);
             busbarType.Formula = "101";
-            var description = ParameterTemplate.BuiltIn(BuiltInParameter.ALL_MODEL_DESCRIPTION, Autodesk.Revit.DB.StorageType.String);
-            description.Formula = "\"Секция\"";
-            var family = new FamilyDefinition("Busbar", BuiltInCategory.OST_CableTrayFitting);
-            family.AddSymbol("1000").AddTypeParameter(busbarType).AddTypeParameter(description)
-                .AddTypeParameter(ParameterTemplate.Shared(M_ParameterSet.ME_GuidType.Guid, "M_Guid", Autodesk.Revit.DB.StorageType.String, ""));
-            var doc = app.CreateFamilyDocument(family, Path.Combine(dir, "Busbar.rfa"));
-            doc.AddView(ViewType.ThreeD, "Вид 1");
-            uiapp.ActivateDocument(doc);
+            var (app, uiapp, doc) = FamilyDocument(dir, busbarType,
+                ParameterTemplate.Shared(M_ParameterSet.ME_GuidType.Guid, "M_Guid", Autodesk.Revit.DB.StorageType.String, ""));
 
             new OpenedFamily().AddFamily();
             uiapp.Idle();
